@@ -1,0 +1,45 @@
+namespace CfmShared.Helpers {
+	using System;
+	using System.Diagnostics;
+	using System.Drawing;
+	using System.Drawing.Imaging;
+	using System.Runtime;
+	using NLog;
+
+	public class CfmSnapshotImageHelper {
+
+		private static readonly Logger log = LogManager.GetCurrentClassLogger();
+
+		public static void SetSnapshotMetadata(Image snapshotImage, string snapshotDescription)
+		{
+			// Step 1: Fake metadata.
+
+			// Step 1.2: The PropertyItems list is empty?!
+			Bitmap fakeMetadata = CfmShared.Properties.Resources.fake_metadata;
+			PropertyItem[] fakes = fakeMetadata.PropertyItems;
+			if(fakes.Length == 0) {
+				Trace.Assert(false);
+				return;
+			}
+
+			// Step 1.1: Setup metadata contents.
+			PropertyItem itemToFool = fakes[0];
+			string valueArtist = "CFM 3.0";
+			string valueCopyright = "Sample Devices - a division of Zalrorio";
+			string valueSubject = "CFM 3.0";
+			string valueKeywords = "CFM 3.0";
+			DateTime dt = DateTime.Now;
+			string valueDateTaken = string.Format("{0} {1}", dt.ToShortDateString(), dt.ToLongTimeString());
+
+			// Step 2: Associate the metadata with the PNG image.
+			CfmImageHelper metaToLegit = new CfmImageHelper(itemToFool);
+			metaToLegit.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.Artist, valueArtist);
+			metaToLegit.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.Copyright, valueCopyright);
+			metaToLegit.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.ExifDTOriginal, valueDateTaken);
+			metaToLegit.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPComment, snapshotDescription);
+			metaToLegit.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPAuthor, valueArtist);
+			metaToLegit.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPKeywords, valueKeywords);
+			metaToLegit.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPSubject, valueSubject);
+		}
+	}
+}

@@ -1,0 +1,174 @@
+namespace CfmShared.Streams
+{
+	using System;
+	using System.Collections;
+	using System.Collections.Generic;
+	using System.IO;
+	using System.Runtime.Serialization;
+	using System.Runtime.Serialization.Formatters.Binary;
+	using CfmShared.Data;
+
+	/// <summary>
+	/// A class representing a DetectorIBI stream in the CFM
+	/// </summary>
+	[Serializable]
+	[DataContract]
+	public class CfmStreamDetectorIBI : CfmStreamScoringEvent, IEnumerable<CfmDetectorIBIData>
+	{
+		[NonSerialized]
+		[DataMember]
+		private List<CfmDetectorIBIData> detectorDataList = new List<CfmDetectorIBIData>();
+
+		#region Constructors
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="CfmStreamDetectorIBI" /> class for the Reviewer
+		/// </summary>
+		public CfmStreamDetectorIBI(CfmTimeInterval timeFrame, int sliceId, CfmDetectorIBIData detectorData)
+			: base("DetectorIBI", timeFrame, sliceId, detectorData, ECfmStreamUpdatePolicy.Replace)
+		{
+			this.detectorDataList.Add(detectorData);
+		}
+		#endregion
+
+		public override CfmScoringEventData EventData 
+		{ 
+			get 
+			{ 
+				return this.DetectorData; 
+			}
+			set
+			{
+				if (value is CfmDetectorIBIData)
+				{
+					this.DetectorData = value as CfmDetectorIBIData;
+				}
+			}
+		}
+
+		#region Properties
+
+		/// <summary>
+		/// Gets or sets the latest DetectorData revision
+		/// </summary>
+		public CfmDetectorIBIData DetectorData
+		{
+			get
+			{
+				if (this.detectorDataList.Count == 0)
+				{
+					return null;
+				}
+
+				return this.detectorDataList[0];
+			}
+
+			set { this.detectorDataList.Insert(0, value); }
+		}
+
+		/// <summary>
+		/// As the first <see cref="CfmDetectorIBIData"/> in the <see cref="detectorDataList"/>.
+		/// </summary>
+		public CfmDetectorIBIData OriginalDetectorData
+		{
+			get
+			{
+				if (this.detectorDataList.Count > 0)
+				{
+					return this.detectorDataList[this.detectorDataList.Count - 1];
+				}
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// Gets the number of detectorDatas recorded for this object
+		/// </summary>
+		public int RevisionCount
+		{
+			get { return this.detectorDataList.Count; }
+		}
+
+		/// <summary>
+		/// Gets the CfmDetectorIBIData at the given index
+		/// </summary>
+		/// <param name="index">Index of IBI to get</param>
+		/// <returns>CfmDetectorIBIData at the given index</returns>
+		public CfmDetectorIBIData this[int index]
+		{
+			get
+			{
+				if ((index >= this.detectorDataList.Count) || (index < 0))
+				{
+					throw new ArgumentOutOfRangeException();
+				}
+
+				return this.detectorDataList[index];
+			}
+		}
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// Writes the data in this object to a binary writer
+		/// </summary>
+		/// <param name="binaryWriter">Writer to write to</param>
+		public override void WriteData(BinaryWriter binaryWriter)
+		{
+			byte[] data;
+			using (var stream = new MemoryStream())
+			{
+                var binaryFormatter = new BinaryFormatter();
+				binaryFormatter.Serialize(stream, this.detectorDataList);
+				stream.Flush();
+				data = stream.ToArray();
+			}
+
+			binaryWriter.Write(data.Length);
+			binaryWriter.Write(data);
+		}
+
+		/// <summary>
+		/// Reads the data in this object from a binary reader
+		/// </summary>
+		/// <param name="binaryReader">The binary reader.</param>
+		protected override void ReadData(BinaryReader binaryReader)
+		{
+			int length = binaryReader.ReadInt32();
+			byte[] data = binaryReader.ReadBytes(length);
+			using (var stream = new MemoryStream(data))
+			{
+                var binaryFormatter = new BinaryFormatter();
+				this.detectorDataList = (List<CfmDetectorIBIData>)binaryFormatter.Deserialize(stream);
+			}
+		}
+
+		#endregion
+
+		#region IEnumerable<CfmDetectorIBIData> Members
+
+		/// <summary>
+		/// Get an enumerator for all CfmDetectorIBIData in the Stream
+		/// </summary>
+		/// <returns>The Enumerator</returns>
+		public IEnumerator<CfmDetectorIBIData> GetEnumerator()
+		{
+			foreach (CfmDetectorIBIData detectorData in this.detectorDataList)
+			{
+				yield return detectorData;
+			}
+		}
+		#endregion
+
+		#region IEnumerable members
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			 return this.GetEnumerator();
+			 
+		}
+		#endregion
+	}
+}
