@@ -76,10 +76,13 @@ namespace  RENTAVIA.CFM.Analyzers
         IBI1 = 11,
         IBI2 = 12,
         IBI3 = 13,
+        IBI_END = 14,
         NSZ = 20,
         NSZ1 = 21,
         NSZ2 = 22,
         NSZ3 = 23,
+        CLINICAL_START = 24,
+        CLINICAL_END = 25,
         BPC = 30,
     }
 
@@ -177,6 +180,21 @@ namespace  RENTAVIA.CFM.Analyzers
     {
         public int id;                  // event parameter Id
         public int value;               // event parameter Value
+
+        /// <summary>
+        /// Parameter ids. PARAM_KOS_IMP is the 2 the BPC detector passes as a literal; the other
+        /// values are assumed.
+        /// </summary>
+        public enum ENUM_PARAM
+        {
+            PARAM_KOS_IMP = 2,
+            PARAM_KOS_LINE_FREQ = 3,
+            PARAM_IBIDET_IBI_DUR = 10,
+            PARAM_IBIDET_MAX_IBI_AMP = 11,
+            PARAM_IBIDET_MIN_BURST_AMP = 12,
+            PARAM_IBIDET_MIN_BURST_DUR = 13,
+            PARAM_NSZDET_SENSITIVITY = 20,
+        }
     }
 
     [StructLayout(LayoutKind.Sequential, Pack = 1)]

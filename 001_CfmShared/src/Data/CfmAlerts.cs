@@ -528,7 +528,7 @@ namespace CfmShared.Data
             {
                 ECfmAlertLevel a = AlertLevel;
                 // Any trigger value other than DetectorTriggerOn is treated as a seizure end.
-                if (evt.CurrentTrigger == ECfmDetectorTrigger.DetectorTriggerOn)
+                if (evt.CurrentTrigger == CfmStreamDetectorNSZ.EventTrigger.StartOrHartbeat)
                 {
                     isOperationSettingChanged = ProcessStartOfSeizure(evt, ref a);
                 }

@@ -7,7 +7,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Diagnostics;
 using System.Globalization;
 using NLog;
-using NatusWinApiHelpers;
+using ZalrorioWinApiHelpers;
 using CfmShared.Properties;
 
 namespace CfmShared.Data

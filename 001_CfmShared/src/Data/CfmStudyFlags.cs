@@ -32,7 +32,7 @@ namespace CfmShared.Data
         /// <summary>
         /// Initializes a new instance of the <see cref="CfmStudyFlags">CfmStudyFlags</see> class using the default values.
         /// </summary>
-		public CfmStudyFlags() : this(ECfmStudyFlagLifetime.NormalTermination, ECfmStudyFlagArchive.None)
+		public CfmStudyFlags() : this(ECfmStudyFlagLifetime.Active, ECfmStudyFlagArchive.New)
 		{}
 
         /// <summary>

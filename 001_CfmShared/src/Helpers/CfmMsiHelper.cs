@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using NatusWinApiHelpers;
+using ZalrorioWinApiHelpers;
 
 namespace CfmShared.Helpers
 {

@@ -294,7 +294,7 @@ namespace CfmShared.Helpers
             string[] args = null;
             // Element 0 is the program path and is dropped. With no other arguments, args stays
             // null and parsing does nothing.
-            string[] cmds = Environment.GetCommandLineArgs();
+            string[] cmds = System.Environment.GetCommandLineArgs();
 
             if (cmds.Length > 1)
             {

@@ -73,7 +73,7 @@ namespace CfmShared.Helpers
             {
                 // Major version 5 or lower is taken as Windows 2000/XP, where the call is made
                 // directly without enabling any privilege first.
-                if ((Environment.OSVersion.Version.Major <= 5))
+                if ((System.Environment.OSVersion.Version.Major <= 5))
                 {
                     //
                     // win2k/xp

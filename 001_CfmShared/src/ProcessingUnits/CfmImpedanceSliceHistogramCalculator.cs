@@ -49,7 +49,7 @@ namespace CfmShared.ProcessingUnits
 
 			TimeFrame = CfmWellKnownData.GetAlignedTimeFrame(cfmStart);
 			foreach (var item in cfmChannelDataCalculator.Values)
-				item.CfmTimeFrame = new CfmTimeInterval(cfmStart);
+				item.CfmTimeFrame = new CfmTimeInterval(cfmStart, TimeSpan.Zero);
 
 		}
 

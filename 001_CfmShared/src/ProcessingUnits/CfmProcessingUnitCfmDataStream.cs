@@ -120,7 +120,7 @@ namespace CfmShared.ProcessingUnits
 				// Open each analyzer
 				if (m_Analyzer != null)
 					for (int n = 0; n < m_Analyzer.Length; ++n)
-						m_Analyzer[n].Open(ANTYPE.CFMOLY, null);
+						m_Analyzer[n].Open(ANTYPE.CFMDATA_ANALYZER, null);
 			}
 		}
 

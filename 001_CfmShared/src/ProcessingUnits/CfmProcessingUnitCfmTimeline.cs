@@ -42,7 +42,7 @@ namespace CfmShared.ProcessingUnits
 
 			CfmDataFrame resultFrame = new CfmDataFrame(resultOfSlice.TimeFrame.Start);
 			log.Trace("------Frame ToForward Time: " + resultFrame.FrameTime.ToLongTimeString() + " NumberOfSamples :" + resultOfSlice["CrossCfmHistogram"].NumberOfSamples);
-			FireResultFrame(new CfmStreamCfmTimeline(resultOfSlice), resultOfSlice.TimeFrame);
+			FireResultFrame(new CfmStreamCfmTimeline(new CfmTimelineSlice[] { resultOfSlice }), resultOfSlice.TimeFrame);
 
 			if (resultOfSlice.IsFirstSlice)
 			{

@@ -156,7 +156,7 @@ namespace CfmShared.ProcessingUnits
                 {
                     // Unlisted subtype codes keep this default of Unscorable.
                     var eventType = ECfmScoringEventType.Automatic_Unscorable;
-                    switch (detected[i].subt)
+                    switch ((int)detected[i].subt)
                     {
                         case 0:
                             eventType = ECfmScoringEventType.Automatic_ContinuousNormalVoltage;
@@ -390,7 +390,7 @@ namespace CfmShared.ProcessingUnits
                  parameters[0].value = (int) SharedSettings.CommonUserSettings.ImpedanceCautionTreshold;
 
                  m_Detector = new RENTAVIA.CFM.Analyzers.Detector();
-                 m_Detector.Open(ANTYPE.ANT_BPC, channel_struct, parameters);
+                 m_Detector.Open(ANTYPE.BPCDATA_DETECTOR, channel_struct, parameters);
              }
 		}
 

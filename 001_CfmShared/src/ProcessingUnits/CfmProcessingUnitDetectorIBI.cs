@@ -251,7 +251,7 @@ namespace CfmShared.ProcessingUnits
 			lock (m_lock)
 			{
 				m_Detector = new Detector();
-				m_Detector.Open(ANTYPE.AN_IBIDET, channel_struct, param_struct);
+				m_Detector.Open(ANTYPE.IBIDATA_DETECTOR, channel_struct, param_struct);
 			}
 		}
 

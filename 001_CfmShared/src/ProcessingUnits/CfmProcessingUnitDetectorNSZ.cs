@@ -364,7 +364,7 @@ namespace CfmShared.ProcessingUnits
 			lock (m_lock)
 			{
 				m_Detector = new Detector();
-				m_Detector.Open(ANTYPE.AN_NSZDET, channel_struct, param_struct);
+				m_Detector.Open(ANTYPE.NSZDATA_DETECTOR, channel_struct, param_struct);
 			}
 		}
 

@@ -61,7 +61,7 @@ namespace CfmShared.Processor
             // never gets back its own frame.
             foreach (var proc in processingUnits)
             {
-                if (proc.UnitKind == ECfmProcessingUnitKind.Instant)
+                if (proc.UnitKind == ECfmProcessingUnitKind.Immediate)
                 {
                     if (sender != proc)
                         proc.ProcessDataFrame(e.EventPayload);

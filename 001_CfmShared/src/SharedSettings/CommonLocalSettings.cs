@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using CfmShared.Environment;
 using CfmShared.LocationConfiguration;
 using CfmShared.Properties;
-using CfmShared.Settings.LocalSettingsVersion1;
 using NLog;
 
 namespace CfmShared.SharedSettings

@@ -28,7 +28,7 @@ namespace CfmShared.Streams
 		public CfmStreamSnapshots(CfmTimeInterval timeInterval, int sliceId, string description, CfmSnapshotData additionalData)
 			: base("StudySnapshots", timeInterval, sliceId, ECfmStreamUpdatePolicy.Replace)
 		{
-			this.PreferedDataCompressionAlgorithm = ECfmDataCompressionAlgorithm.None;
+			this.PreferedDataCompressionAlgorithm = (byte)ECfmDataCompressionAlgorithm.NoCompression;
 			this.Description = description;
 			this.SnapshotData = additionalData;
 		}

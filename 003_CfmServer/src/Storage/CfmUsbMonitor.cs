@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Threading;
 using SyreRex.DriveMonitor;
-using NatusWinApiHelpers;
+using ZalrorioWinApiHelpers;
 using NLog;
 
 namespace CfmServer.Storage
