@@ -527,7 +527,7 @@ namespace CfmShared.Data
             if (evt != null)
             {
                 ECfmAlertLevel a = AlertLevel;
-                // Any trigger value other than DetectorTriggerOn is treated as a seizure end.
+                // Any trigger value other than StartOrHartbeat is treated as a seizure end.
                 if (evt.CurrentTrigger == CfmStreamDetectorNSZ.EventTrigger.StartOrHartbeat)
                 {
                     isOperationSettingChanged = ProcessStartOfSeizure(evt, ref a);

@@ -57,7 +57,7 @@ namespace CfmShared.Processor
 
         private void events_SamplingDataArrived(object sender, CfmEventArgsDataFrame e) {
 
-            // Instant units see each frame before it is published, Latent units after; the sender
+            // Immediate units see each frame before it is published, Latent units after; the sender
             // never gets back its own frame.
             foreach (var proc in processingUnits)
             {
