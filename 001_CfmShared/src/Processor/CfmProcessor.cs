@@ -57,11 +57,11 @@ namespace CfmShared.Processor
 
         private void events_SamplingDataArrived(object sender, CfmEventArgsDataFrame e) {
 
-            // Instant units see each frame before it is published, Latent units after; the sender
+            // Immediate units see each frame before it is published, Latent units after; the sender
             // never gets back its own frame.
             foreach (var proc in processingUnits)
             {
-                if (proc.UnitKind == ECfmProcessingUnitKind.Instant)
+                if (proc.UnitKind == ECfmProcessingUnitKind.Immediate)
                 {
                     if (sender != proc)
                         proc.ProcessDataFrame(e.EventPayload);
