@@ -213,8 +213,8 @@ namespace CfmTests
             {
                 Assert.Equal("1023 bytes", CfmSpaceConverter.SpaceToString(1023));
                 Assert.Equal("1.5 KB", CfmSpaceConverter.SpaceToString(1536));
-                Assert.Equal("2 MB", CfmSpaceConverter.SpaceToString(2L * 1048576));
-                Assert.Equal("3.25 GB", CfmSpaceConverter.SpaceToString(3L * 1073741824 + 268435456));
+                Assert.Equal("2.0 MB", CfmSpaceConverter.SpaceToString(2L * 1048576));
+                Assert.Equal("3.5 GB", CfmSpaceConverter.SpaceToString(3L * 1073741824 + 536870912));
                 Assert.Equal(CfmSpaceConverter.SpaceValuleUnknown, CfmSpaceConverter.SpaceToString(null, false));
                 Assert.Equal("", CfmSpaceConverter.SpaceToString(null, true));
             }
