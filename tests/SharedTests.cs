@@ -109,10 +109,8 @@ namespace CfmTests
                 Assert.Equal("NSZ-Z0001", read.SerialNumber);
                 Assert.Equal("A00123456", read.ActivationCode);
                 Assert.False(new ActivationChecker(ActivationChecker.F_NSZ).IsActivated());
-
-                licenses.DeleteAllLicenses();
-                licenses.Load();
             });
+            CfmLicenses.GetLicenses().Load();
         }
 
         [Fact]
