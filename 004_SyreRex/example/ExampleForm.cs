@@ -22,10 +22,10 @@ namespace SyreRexExample
         public readonly RadioButtonControl RadioA = new RadioButtonControl { Text = "Radio A" };
         public readonly RadioButtonControl RadioB = new RadioButtonControl { Text = "Radio B" };
         public readonly SimpleButton SimpleButton = new SimpleButton { Text = "Simple" };
-        public readonly ScrollBarControl3DH ScrollBar3DH = new ScrollBarControl3DH { Maximum = 100, LargeChange = 10 };
-        public readonly ScrollBarControl3DV ScrollBar3DV = new ScrollBarControl3DV { Maximum = 100, LargeChange = 10 };
-        public readonly ScrollBarControlFlatH ScrollBarFlatH = new ScrollBarControlFlatH { Maximum = 100, LargeChange = 10 };
-        public readonly ScrollBarControlFlatV ScrollBarFlatV = new ScrollBarControlFlatV { Maximum = 100, LargeChange = 10 };
+        public readonly ScrollBarControl3DH ScrollBar3DH = new ScrollBarControl3DH();
+        public readonly ScrollBarControl3DV ScrollBar3DV = new ScrollBarControl3DV();
+        public readonly ScrollBarControlFlatH ScrollBarFlatH = new ScrollBarControlFlatH();
+        public readonly ScrollBarControlFlatV ScrollBarFlatV = new ScrollBarControlFlatV();
         public readonly PictureBoxControl PictureBox = new PictureBoxControl();
         public readonly DatePicker DatePicker = new DatePicker();
         public readonly TimePicker TimePicker = new TimePicker();

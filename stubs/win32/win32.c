@@ -6,6 +6,7 @@
  *   a Unicode input goes through its keysym to the key that has it, with Shift if it is shifted.
  *   A character that no key of the X keymap has is not typed (Mono's WinForms does not follow a
  *   remapped keymap, so no key is rebound for it).
+ *   Caps Lock toggles on its key-down, as on Windows.
  * - GetKeyState answers Caps Lock (VK_CAPITAL) from the X keyboard's lock state.
  * - SetWindowsHookEx, CallNextHookEx, UnhookWindowsHookEx, GetModuleHandle and LoadKeyboardLayout
  *   succeed and do nothing else (X has no global low-level hook).
@@ -32,6 +33,7 @@
 #define KEYEVENTF_SCANCODE 0x0008
 #define VK_CAPITAL 0x14
 #define SHIFT_SCAN_CODE 0x2A
+#define CAPS_LOCK_SCAN_CODE 0x3A
 
 typedef struct { int32_t dx, dy; uint32_t mouseData, dwFlags, time; uintptr_t dwExtraInfo; } MOUSEINPUT;
 typedef struct { uint16_t wVk, wScan; uint32_t dwFlags, time; uintptr_t dwExtraInfo; } KEYBDINPUT;
@@ -151,6 +153,15 @@ uint32_t SendInput(uint32_t nInputs, INPUT *pInputs, int cbSize)
                 code = scan_keycode(ki->wScan, (ki->dwFlags & KEYEVENTF_EXTENDEDKEY) != 0);
             if (code == 0)
                 continue;
+            /* Windows toggles Caps Lock on its key-down; X unlocks it only on the release, so the
+               whole press goes with the key-down and the key-up sends nothing. */
+            if (!(ki->dwFlags & KEYEVENTF_UNICODE) && ki->wScan == CAPS_LOCK_SCAN_CODE) {
+                if (down) {
+                    XTestFakeKeyEvent(display, code, True, CurrentTime);
+                    XTestFakeKeyEvent(display, code, False, CurrentTime);
+                }
+                continue;
+            }
             /* A shifted character is pressed with Shift held just for its key-down. */
             if (shifted && down)
                 XTestFakeKeyEvent(display, scan_keycode(SHIFT_SCAN_CODE, 0), True, CurrentTime);
