@@ -37,7 +37,7 @@ namespace SyreRexExample
         public ExampleForm()
         {
             Text = "SyreRex example";
-            ClientSize = new Size(1030, 700);
+            ClientSize = new Size(1030, 630);
             Place(Report, 10, 10, 600, 40);
             Place(Button, 10, 60, 110, 45);
             Place(CheckBox, 130, 60, 110, 45);
@@ -52,7 +52,7 @@ namespace SyreRexExample
             Place(DatePicker, 620, 10, 400, 240);
             Place(TimePicker, 620, 260, 400, 175);
             Place(TextBox, 10, 335, 595, 30);
-            Place(Keyboard, 10, 450, 595, 240);
+            Place(Keyboard, 10, 380, 595, 240);
             PictureBox.Image = MakePicture(600, 450);
 
             Button.Click += (s, e) => Say("ButtonControl clicked");
@@ -134,6 +134,9 @@ namespace SyreRexExample
         [STAThread]
         static void Main()
         {
+            // Mono's X input method support can crash when the form's and the USB drive monitor's
+            // threads create their input contexts at once; the keyboard does not need it.
+            Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
             Application.Run(new ExampleForm());
         }
     }

@@ -3,7 +3,8 @@
  * It replaces Windows' user32.dll and kernel32.dll (mapped in SyreRex.dll.config).
  * - SendInput turns keyboard inputs into real key events on the X display through XTest: a scan
  *   code becomes X keycode scan + 8 (the extended keys the keyboard sends through a small table),
- *   a Unicode input goes through its keysym to the key that has it, with Shift if it is shifted.
+ *   a Unicode input goes through its keysym to the key that has it, with Shift if it is shifted,
+ *   and types on its key-down.
  *   A character that no key of the X keymap has is not typed (Mono's WinForms does not follow a
  *   remapped keymap, so no key is rebound for it).
  *   Caps Lock toggles on its key-down, as on Windows.
@@ -162,12 +163,21 @@ uint32_t SendInput(uint32_t nInputs, INPUT *pInputs, int cbSize)
                 }
                 continue;
             }
-            /* A shifted character is pressed with Shift held just for its key-down. */
-            if (shifted && down)
-                XTestFakeKeyEvent(display, scan_keycode(SHIFT_SCAN_CODE, 0), True, CurrentTime);
+            /* A Unicode input types its character on the key-down, as on Windows: the key is
+               pressed and released then (with Shift held if the character is shifted), and the
+               key-up sends nothing, so the keys of a string never overlap. */
+            if (ki->dwFlags & KEYEVENTF_UNICODE) {
+                if (down) {
+                    if (shifted)
+                        XTestFakeKeyEvent(display, scan_keycode(SHIFT_SCAN_CODE, 0), True, CurrentTime);
+                    XTestFakeKeyEvent(display, code, True, CurrentTime);
+                    XTestFakeKeyEvent(display, code, False, CurrentTime);
+                    if (shifted)
+                        XTestFakeKeyEvent(display, scan_keycode(SHIFT_SCAN_CODE, 0), False, CurrentTime);
+                }
+                continue;
+            }
             XTestFakeKeyEvent(display, code, down, CurrentTime);
-            if (shifted && down)
-                XTestFakeKeyEvent(display, scan_keycode(SHIFT_SCAN_CODE, 0), False, CurrentTime);
         }
         XSync(display, False);
     }
