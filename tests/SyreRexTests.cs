@@ -129,16 +129,23 @@ namespace CfmTests
             {
                 uiWork.Add(() =>
                 {
+                    ExampleForm form = null;
                     try
                     {
-                        using (ExampleForm form = typing ? OpenForTyping() : Open())
-                            test(form);
+                        form = typing ? OpenForTyping() : Open();
+                        test(form);
                     }
                     catch (Exception e)
                     {
                         failure = e;
                     }
-                    done.Set();
+                    finally
+                    {
+                        // Closing stops the form's USB drive monitor thread.
+                        if (form != null)
+                            form.Close();
+                        done.Set();
+                    }
                 });
                 done.Wait();
             }
