@@ -85,7 +85,7 @@ namespace CfmServer
                     foreach (HostingSet hostingInfo in this.hostedLocations)
                     {
                         if ((hostingInfo.ConnectedDriveInfo == null) &&
-                            (hostingInfo.LocationConfiguration.LocationType == ECfmLocationType.TRANSIENT) &&
+                            (hostingInfo.LocationConfiguration.LocationType == ECfmLocationType.USB) &&
                             (hostingInfo.LocationConfiguration.IsArchiveDestination))
                         {
                             string fullPath = Path.Combine(driveInfo[i].Name, hostingInfo.LocationConfiguration.RootPath);
@@ -111,7 +111,7 @@ namespace CfmServer
                     foreach (HostingSet hostingInfo in this.hostedLocations)
                     {
                         if ((hostingInfo.ConnectedDriveInfo == null) &&
-                            (hostingInfo.LocationConfiguration.LocationType == ECfmLocationType.TRANSIENT) &&
+                            (hostingInfo.LocationConfiguration.LocationType == ECfmLocationType.USB) &&
                             !(hostingInfo.LocationConfiguration.IsArchiveDestination))
                         {
                             hostingInfo.ConnectedDriveInfo = driveInfo[i];
@@ -251,7 +251,7 @@ namespace CfmServer
                 {
                     foreach (HostingSet hostSet in this.hostedLocations)
                     {
-                        if (hostSet.LocationConfiguration.LocationType == ECfmLocationType.NETWORKSHARE)
+                        if (hostSet.LocationConfiguration.LocationType == ECfmLocationType.NetworkShare)
                         {
                             pinger = new CfmDrivePinger(hostSet.Location, hostSet.LocationConfiguration);
                             pinger.StartPinging();
@@ -331,7 +331,7 @@ namespace CfmServer
             // expose ICfmLocation interface
             // bind it with TCP binding
             NetTcpBinding tcpBinding1 = new NetTcpBinding(SecurityMode.None, true);
-            tcpBinding1.ReliableSession.InactivityTimeout = TimeSpan.MaxValue;
+            if (tcpBinding1.ReliableSession != null) tcpBinding1.ReliableSession.InactivityTimeout = TimeSpan.MaxValue;
             tcpBinding1.OpenTimeout = TimeSpan.MaxValue;
             tcpBinding1.ReceiveTimeout = TimeSpan.MaxValue;
             tcpBinding1.MaxBufferPoolSize = 104857600;
@@ -347,7 +347,7 @@ namespace CfmServer
             foreach (ServiceEndpoint se in locationHost.Description.Endpoints)
             {
                 OperationDescription op = se.Contract.Operations.Find("GetStudies");
-                if (op != null)
+                if (op != null && op.Behaviors.Find<DataContractSerializerOperationBehavior>() != null)
                     op.Behaviors.Find<DataContractSerializerOperationBehavior>().MaxItemsInObjectGraph = 1048576;
             }
 

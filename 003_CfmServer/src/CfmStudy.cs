@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.ServiceModel;
+using System.Threading;
+using CfmServer.Signal;
+using CfmServer.Storage;
 using CfmShared.Data;
 using CfmShared.Exceptions;
-using CfmShared.Errors;
 using System.ServiceModel.Channels;
 
 namespace CfmServer
@@ -242,6 +247,753 @@ namespace CfmServer
     void ProcessOnSamplingStopped(string sessionId);
     void ProcessOnFirmwareUploadEvent(string sessionId, int totalsize, int readbytes, bool okstatus, bool finished);
     void ProcessOnHeadboxCheckEvent(string sessionId, bool okstatus, bool finished);
+  }
+
+  /// <summary>
+  /// The ICfmStudy and ICfmStudyWriter part of the location's service: each study session holds
+  /// one study (or one destination study written aside) and, for a writer, the headbox.
+  /// </summary>
+  internal partial class CfmLocation
+  {
+    private class StudySession
+    {
+      public CfmStudiesStorageItem Item;
+      public ECfmStudyAccessLevel AccessLevel;
+      public CfmStudyInfo DestinationInfo;
+      public CfmHeadboxDataPath Headbox;
+      public bool IsSampling;
+
+      public CfmStudyInfo StudyInfo
+      {
+        get { return DestinationInfo ?? Item.StudyInfo; }
+      }
+
+      public ECfmStudyPersistenceTarget Target
+      {
+        get { return DestinationInfo != null ? ECfmStudyPersistenceTarget.DestinationStudy : ECfmStudyPersistenceTarget.RegularStudy; }
+      }
+    }
+
+    private readonly Dictionary<string, StudySession> studySessions = new Dictionary<string, StudySession>();
+
+    #region Session initializing operations
+
+    public CfmStudyInfo CreateStudy(CfmStudyInfo studyInformation)
+    {
+      lock (syncRoot)
+      {
+        CheckMediumWritable();
+        studyInformation.AdjustStudyCreationTimeToServiceTime();
+        studyInformation.StudyFlags = new CfmStudyFlags(ECfmStudyFlagLifetime.Active, ECfmStudyFlagArchive.New);
+        CfmStudiesStorageItem item = new CfmStudiesStorageItem(locationRootDirectory,
+          CfmFileSystemUtilities.PersistStudyHeader(locationRootDirectory, studyInformation, ECfmStudyPersistenceTarget.RegularStudy));
+        studies[item.StudyGuid] = item;
+        RegisterStudySession(item, ECfmStudyAccessLevel.Writer, ECfmStudyDataSubscriptionType.StreamingData | ECfmStudyDataSubscriptionType.WriterBufferCommited);
+        OnStudiesChanged();
+        return item.StudyInfo;
+      }
+    }
+
+    /// <summary>
+    /// A plain open is a review (clinical) connection.
+    /// </summary>
+    public CfmStudyInfo OpenStudy(Guid studyToOpen, ECfmStudyDataSubscriptionType subscriptionTypes)
+    {
+      lock (syncRoot)
+      {
+        return RegisterStudySession(GetStudy(studyToOpen), ECfmStudyAccessLevel.Clinical, subscriptionTypes).StudyInfo;
+      }
+    }
+
+    public CfmStudyInfo OpenSourceStudy(Guid studyToOpen, ECfmStudyAccessLevel access)
+    {
+      lock (syncRoot)
+      {
+        return RegisterStudySession(GetStudy(studyToOpen), access, ECfmStudyDataSubscriptionType.None).StudyInfo;
+      }
+    }
+
+    /// <summary>
+    /// The copy is written aside ("+..." directory) and becomes a study of this location only when
+    /// it is closed successfully. An as-is copy keeps the original's identity and version.
+    /// </summary>
+    public CfmStudyInfo CreateDestinationStudy(CfmStudyInfo original, ECfmStudyOrigin destinationOrigin, bool isAsIs, bool deidentify)
+    {
+      lock (syncRoot)
+      {
+        if (isMediumReadonly || locationConfiguration.IsReadonly || mediumState != ECfmLocationMediumState.Present)
+        {
+          throw new FaultException<CfmExceptionErrorWritingFile>(new CfmExceptionErrorWritingFile());
+        }
+
+        CfmStudyInfo destination = original.Copy(isAsIs, destinationOrigin, deidentify);
+        if (!isAsIs)
+        {
+          destination.AdjustVersioning(original);
+        }
+        destination.StudyFlags = new CfmStudyFlags(ECfmStudyFlagLifetime.Active, ECfmStudyFlagArchive.New);
+
+        // Only an older version that nobody holds may be replaced.
+        CfmStudiesStorageItem existing;
+        if (studies.TryGetValue(destination.Guid, out existing) &&
+            (existing.CurrentAccessLevel != ECfmStudyAccessLevel.NoConnections || existing.StudyInfo.LastModified > destination.LastModified))
+        {
+          throw new FaultException<CfmExceptionCannotOverrideExistingStudy>(new CfmExceptionCannotOverrideExistingStudy());
+        }
+
+        // A destination left by an earlier attempt goes first.
+        foreach (string leftOver in Directory.GetDirectories(locationRootDirectory, "+" + destination.Guid + ".*"))
+        {
+          if (!MoveToLazyDeleter(leftOver))
+          {
+            throw new FaultException<CfmExceptionCannotDeleteStudy>(new CfmExceptionCannotDeleteStudy());
+          }
+        }
+
+        try
+        {
+          destination = CfmFileSystemUtilities.PersistStudyHeader(locationRootDirectory, destination, ECfmStudyPersistenceTarget.DestinationStudy);
+        }
+        catch (Exception ex)
+        {
+          log.Error("Cannot write the destination study {0} <<{1}>>", destination.Guid, ex.Message);
+          throw new FaultException<CfmExceptionErrorWritingFile>(new CfmExceptionErrorWritingFile(), ex.Message);
+        }
+
+        studySessions[SessionId] = new StudySession { DestinationInfo = destination, AccessLevel = ECfmStudyAccessLevel.Writer };
+        WatchSessionEnd();
+        return destination;
+      }
+    }
+
+    private StudySession RegisterStudySession(CfmStudiesStorageItem item, ECfmStudyAccessLevel accessLevel, ECfmStudyDataSubscriptionType subscriptionTypes)
+    {
+      if (!CfmStudyAccessMatrix.CanConnect(item.CurrentAccessLevel, accessLevel))
+      {
+        throw new FaultException<CfmExceptionSuccessiveAccessDenied>(new CfmExceptionSuccessiveAccessDenied());
+      }
+      string sessionId = SessionId;
+      item.RegisterSessionAccessLevel(sessionId, accessLevel);
+      item.AddReaderCallback(sessionId, OperationContext.Current.GetCallbackChannel<ICfmStudyCallback>(), subscriptionTypes);
+      StudySession session = new StudySession { Item = item, AccessLevel = accessLevel };
+      studySessions[sessionId] = session;
+      WatchSessionEnd();
+      return session;
+    }
+
+    /// <summary>
+    /// A client that goes away without closing its study must not hold it (or the headbox).
+    /// </summary>
+    private void WatchSessionEnd()
+    {
+      string sessionId = SessionId;
+      EventHandler onEnd = (sender, e) => EndStudySession(sessionId);
+      OperationContext.Current.Channel.Closed += onEnd;
+      OperationContext.Current.Channel.Faulted += onEnd;
+    }
+
+    #endregion
+
+    #region Session terminating operations
+
+    public void CloseStudy()
+    {
+      EndStudySession(SessionId);
+    }
+
+    public void CloseSourceStudy(bool setArchivingFlag)
+    {
+      lock (syncRoot)
+      {
+        StudySession session;
+        if (setArchivingFlag && studySessions.TryGetValue(SessionId, out session) && session.Item != null)
+        {
+          ChangeStudyFlags(session.Item, flags => flags.ArchiveFlag = ECfmStudyFlagArchive.Archived);
+        }
+      }
+      EndStudySession(SessionId);
+    }
+
+    /// <summary>
+    /// A good copy replaces the older version of the study (handed to the lazy deleter) and joins
+    /// the location's studies; a failed one is handed to the lazy deleter.
+    /// </summary>
+    public void CloseDestinationStudy(bool operationSucceeded)
+    {
+      lock (syncRoot)
+      {
+        StudySession session;
+        if (studySessions.TryGetValue(SessionId, out session) && session.DestinationInfo != null)
+        {
+          CfmStudyInfo destination = session.DestinationInfo;
+          string destinationDirectory = CfmFileSystemUtilities.GetStudyDirectory(locationRootDirectory, destination, ECfmStudyPersistenceTarget.DestinationStudy);
+          try
+          {
+            CfmStudiesStorageItem existing;
+            if (operationSucceeded && studies.TryGetValue(destination.Guid, out existing) && existing.CurrentAccessLevel == ECfmStudyAccessLevel.NoConnections &&
+                MoveToLazyDeleter(CfmFileSystemUtilities.GetStudyDirectory(locationRootDirectory, existing.StudyInfo, ECfmStudyPersistenceTarget.RegularStudy)))
+            {
+              studies.Remove(destination.Guid);
+            }
+            if (operationSucceeded && !studies.ContainsKey(destination.Guid))
+            {
+              Directory.Move(destinationDirectory, CfmFileSystemUtilities.GetStudyDirectory(locationRootDirectory, destination, ECfmStudyPersistenceTarget.RegularStudy));
+              studies[destination.Guid] = new CfmStudiesStorageItem(locationRootDirectory, destination);
+              OnStudiesChanged();
+            }
+            else
+            {
+              MoveToLazyDeleter(destinationDirectory);
+            }
+          }
+          catch (Exception ex)
+          {
+            log.Error("Cannot close the destination study {0} <<{1}>>", destination.Guid, ex.Message);
+            MoveToLazyDeleter(destinationDirectory);
+          }
+        }
+      }
+      EndStudySession(SessionId);
+    }
+
+    private void EndStudySession(string sessionId)
+    {
+      CfmHeadboxDataPath headbox = null;
+      lock (syncRoot)
+      {
+        StudySession session;
+        if (!studySessions.TryGetValue(sessionId, out session))
+        {
+          return;
+        }
+        if (session.Headbox != null)
+        {
+          headbox = session.Headbox;
+          session.Headbox = null;
+          if (session.IsSampling)
+          {
+            // The stop reaches the study through ProcessOnSamplingStopped while it is still bound.
+            session.IsSampling = false;
+            Monitor.Exit(syncRoot);
+            try
+            {
+              headbox.StopSampling();
+            }
+            catch (Exception ex)
+            {
+              log.Warn("Stopping the sampling of a closed session failed <<{0}>>", ex.Message);
+            }
+            finally
+            {
+              Monitor.Enter(syncRoot);
+            }
+          }
+        }
+        studySessions.Remove(sessionId);
+        if (session.Item != null)
+        {
+          session.Item.UnRegisterSessionAccessLevel(sessionId);
+          session.Item.RemoveReaderCallback(sessionId);
+        }
+      }
+      if (headbox != null)
+      {
+        CloseHeadbox(headbox);
+      }
+    }
+
+    #endregion
+
+    #region Study info
+
+    public CfmStudyInfo MarkSourceArchivingStarted(CfmStudyInfo destinationArchive)
+    {
+      lock (syncRoot)
+      {
+        StudySession session = GetRegularSession();
+        session.Item.StudyInfo.AddNewArchive(destinationArchive);
+        ChangeStudyFlags(session.Item, flags => flags.ArchiveFlag = ECfmStudyFlagArchive.Processing);
+        return session.Item.StudyInfo;
+      }
+    }
+
+    public int GetNumberOfExternalConnections()
+    {
+      lock (syncRoot)
+      {
+        StudySession session = GetSession();
+        return session.Item != null ? Math.Max(0, session.Item.GetNumberOfClientCallbacks() - 1) : 0;
+      }
+    }
+
+    public DateTime GetServerTime()
+    {
+      return DateTime.UtcNow;
+    }
+
+    public CfmStudyInfo GetStudyInfo()
+    {
+      lock (syncRoot)
+      {
+        return GetSession().StudyInfo;
+      }
+    }
+
+    /// <summary>
+    /// The server keeps the study's flags (they name its directory) and connection state.
+    /// </summary>
+    public CfmStudyInfo UpdateStudyInfo(CfmStudyInfo updatedInfo)
+    {
+      lock (syncRoot)
+      {
+        StudySession session = GetWritableSession();
+        updatedInfo.StudyFlags = session.StudyInfo.StudyFlags;
+        updatedInfo.StudyConnectionState = session.StudyInfo.StudyConnectionState;
+        if (session.DestinationInfo != null)
+        {
+          session.DestinationInfo = CfmFileSystemUtilities.PersistStudyHeader(locationRootDirectory, updatedInfo, ECfmStudyPersistenceTarget.DestinationStudy);
+        }
+        else
+        {
+          session.Item.UpdateStudyInfo(updatedInfo);
+        }
+        return session.StudyInfo;
+      }
+    }
+
+    #endregion
+
+    #region Reading back
+
+    public CfmStudyContent GetStudyContent(string[] streamFilter, DateTime startFromTime)
+    {
+      lock (syncRoot)
+      {
+        StudySession session = GetSession();
+        string studyDirectory = CfmFileSystemUtilities.GetStudyDirectory(locationRootDirectory, session.StudyInfo, session.Target);
+        List<CfmDataStreamContentItemInfo> streams = new List<CfmDataStreamContentItemInfo>();
+        foreach (string streamDirectory in Directory.GetDirectories(studyDirectory))
+        {
+          string streamId = Path.GetFileName(streamDirectory);
+          if (streamFilter != null && streamFilter.Length > 0 && !streamFilter.Contains(streamId))
+          {
+            continue;
+          }
+          streams.Add(new CfmDataStreamContentItemInfo(streamId, GetStreamFiles(streamDirectory)
+            .Where(file => file.FileTimeInterval.End >= startFromTime.ToUniversalTime()).ToArray()));
+        }
+        return new CfmStudyContent(streams.ToArray());
+      }
+    }
+
+    private static IEnumerable<CfmDataStreamFileInfo> GetStreamFiles(string streamDirectory)
+    {
+      List<CfmDataStreamFileInfo> files = new List<CfmDataStreamFileInfo>();
+      foreach (string filePath in Directory.GetFiles(streamDirectory))
+      {
+        DateTime start;
+        TimeSpan duration;
+        if (CfmFileSystemUtilities.TryParseStreamFileName(filePath, out start, out duration))
+        {
+          files.Add(new CfmDataStreamFileInfo(filePath, new CfmTimeInterval(start, duration)));
+        }
+      }
+      return files.OrderBy(file => file.FileTimeInterval.Start);
+    }
+
+    public CfmDataFrame[] GetStudyDataForTimeFrame(string streamId, CfmTimeInterval streamTimeFrame)
+    {
+      lock (syncRoot)
+      {
+        StudySession session = GetSession();
+        string streamDirectory = CfmFileSystemUtilities.GetStreamDirectory(locationRootDirectory, session.StudyInfo, streamId, session.Target);
+        if (!Directory.Exists(streamDirectory))
+        {
+          return new CfmDataFrame[0];
+        }
+        DateTime start = streamTimeFrame.Start.ToUniversalTime();
+        DateTime end = start + streamTimeFrame.Period;
+        return GetStreamFiles(streamDirectory)
+          .Where(file => file.FileTimeInterval.Start <= end && file.FileTimeInterval.End >= start)
+          .Select(ReadDataFrame).ToArray();
+      }
+    }
+
+    public CfmDataFrame GetStudyDataForFile(string streamId, CfmDataStreamFileInfo fileInfo)
+    {
+      lock (syncRoot)
+      {
+        StudySession session = GetSession();
+        string filePath = Path.Combine(CfmFileSystemUtilities.GetStreamDirectory(locationRootDirectory, session.StudyInfo, streamId, session.Target),
+          Path.GetFileName(fileInfo.FullFilePath));
+        DateTime start;
+        TimeSpan duration;
+        if (!CfmFileSystemUtilities.TryParseStreamFileName(filePath, out start, out duration))
+        {
+          throw new FaultException("Not a stream file: " + fileInfo.FullFilePath);
+        }
+        return ReadDataFrame(new CfmDataStreamFileInfo(filePath, new CfmTimeInterval(start, duration)));
+      }
+    }
+
+    /// <summary>
+    /// FromFile(..., true, true) would decompress a continuous stream twice.
+    /// </summary>
+    private static CfmDataFrame ReadDataFrame(CfmDataStreamFileInfo fileInfo)
+    {
+      CfmDataFrame frame = new CfmDataFrame(fileInfo.FileTimeInterval.Start);
+      frame.AddStreamBuffer(CfmStream.FromFile(fileInfo.FullFilePath, fileInfo.FileTimeInterval.Period, false, true));
+      return frame;
+    }
+
+    public bool StreamExists(string streamId)
+    {
+      lock (syncRoot)
+      {
+        StudySession session = GetSession();
+        return Directory.Exists(CfmFileSystemUtilities.GetStreamDirectory(locationRootDirectory, session.StudyInfo, streamId, session.Target));
+      }
+    }
+
+    public byte[] ReadFile(string streamId, CfmDataStreamFileInfo fileInfo)
+    {
+      lock (syncRoot)
+      {
+        StudySession session = GetSession();
+        try
+        {
+          return File.ReadAllBytes(Path.Combine(CfmFileSystemUtilities.GetStreamDirectory(locationRootDirectory, session.StudyInfo, streamId, session.Target),
+            Path.GetFileName(fileInfo.FullFilePath)));
+        }
+        catch (Exception ex)
+        {
+          throw new FaultException<CfmExceptionErrorReadingFile>(new CfmExceptionErrorReadingFile(), ex.Message);
+        }
+      }
+    }
+
+    public void WriteFile(string streamId, CfmDataStreamFileInfo fileInfo, byte[] fileContent)
+    {
+      lock (syncRoot)
+      {
+        StudySession session = GetSession();
+        try
+        {
+          if (session.DestinationInfo == null || isMediumReadonly)
+          {
+            throw new IOException("Files are written only into a destination study on a writable medium");
+          }
+          string streamDirectory = CfmFileSystemUtilities.GetStreamDirectory(locationRootDirectory, session.StudyInfo, streamId, session.Target);
+          Directory.CreateDirectory(streamDirectory);
+          File.WriteAllBytes(Path.Combine(streamDirectory, Path.GetFileName(fileInfo.FullFilePath)), fileContent);
+        }
+        catch (Exception ex)
+        {
+          throw new FaultException<CfmExceptionErrorWritingFile>(new CfmExceptionErrorWritingFile(), ex.Message);
+        }
+      }
+    }
+
+    #endregion
+
+    #region Discrete items and alerts
+
+    public void CreateDiscreteStreamItems(CfmDataFrame container)
+    {
+      lock (syncRoot)
+      {
+        GetWritableRegularSession().Item.CreateDiscreteStreamItems(container);
+      }
+    }
+
+    public void UpdateDiscreteStreamItems(CfmDataFrame container)
+    {
+      lock (syncRoot)
+      {
+        GetWritableRegularSession().Item.UpdateDiscreteStreamItems(container);
+      }
+    }
+
+    public void DeleteDiscreteStreamItems(CfmDataFrame container)
+    {
+      lock (syncRoot)
+      {
+        GetWritableRegularSession().Item.DeleteDiscreteStreamItems(container);
+      }
+    }
+
+    public CfmAlertItem[] GetAlerts()
+    {
+      lock (syncRoot)
+      {
+        return GetRegularSession().Item.GetAlerts();
+      }
+    }
+
+    public void ClearAlerts()
+    {
+      lock (syncRoot)
+      {
+        GetRegularSession().Item.ClearAlerts();
+      }
+    }
+
+    public void SetAlert(CfmAlertItem alert)
+    {
+      lock (syncRoot)
+      {
+        GetRegularSession().Item.SetAlert(alert);
+      }
+    }
+
+    #endregion
+
+    #region Headbox
+
+    public bool IsHeadboxConfigured()
+    {
+      return !string.IsNullOrEmpty(locationConfiguration.LogicalHeadboxImplementation);
+    }
+
+    /// <summary>
+    /// One session at a time owns the headbox.
+    /// </summary>
+    public bool OpenHeadbox()
+    {
+      StudySession session;
+      string sessionId = SessionId;
+      lock (syncRoot)
+      {
+        session = GetRegularSession();
+        if (session.Headbox != null)
+        {
+          return session.Headbox.IsConnected;
+        }
+        if (studySessions.Values.Any(s => s.Headbox != null))
+        {
+          throw new FaultException<CfmExceptionSuccessiveAccessDenied>(new CfmExceptionSuccessiveAccessDenied());
+        }
+        session.Headbox = new CfmHeadboxDataPath(this, sessionId, locationConfiguration.LogicalHeadboxImplementation, culture);
+      }
+      if (session.Headbox.OpenConnection())
+      {
+        return true;
+      }
+      lock (syncRoot)
+      {
+        CloseHeadbox(session.Headbox);
+        session.Headbox = null;
+      }
+      return false;
+    }
+
+    public bool IsFirmwareUpdateRequired()
+    {
+      return GetHeadbox().IsFirmwareUpdateRequired();
+    }
+
+    public void UploadFirmware()
+    {
+      GetHeadbox().UploadFirmware();
+    }
+
+    public void HeadboxCheck()
+    {
+      GetHeadbox().HeadboxCheck();
+    }
+
+    public void StartSampling(byte savedConfigurationId, string dataPathConfiguration)
+    {
+      CfmHeadboxDataPath headbox = GetHeadbox();
+      lock (syncRoot)
+      {
+        GetSession().IsSampling = true;
+      }
+      headbox.StartSampling(savedConfigurationId, dataPathConfiguration);
+    }
+
+    public void StopSampling()
+    {
+      CfmHeadboxDataPath headbox = GetHeadbox();
+      lock (syncRoot)
+      {
+        GetSession().IsSampling = false;
+      }
+      headbox.StopSampling();
+    }
+
+    public void CloseHeadbox()
+    {
+      string sessionId = SessionId;
+      CfmHeadboxDataPath headbox = GetHeadbox();
+      bool wasSampling;
+      lock (syncRoot)
+      {
+        StudySession session = GetSession();
+        wasSampling = session.IsSampling;
+        session.IsSampling = false;
+      }
+      if (wasSampling)
+      {
+        headbox.StopSampling();
+      }
+      lock (syncRoot)
+      {
+        StudySession session;
+        if (studySessions.TryGetValue(sessionId, out session))
+        {
+          session.Headbox = null;
+        }
+      }
+      CloseHeadbox(headbox);
+    }
+
+    /// <summary>
+    /// Called outside the lock: the device may report on its own thread while it closes.
+    /// </summary>
+    private static void CloseHeadbox(CfmHeadboxDataPath headbox)
+    {
+      try
+      {
+        headbox.CloseConnection();
+      }
+      catch (Exception ex)
+      {
+        log.Warn("Closing the headbox failed <<{0}>>", ex.Message);
+      }
+      headbox.Dispose();
+    }
+
+    private CfmHeadboxDataPath GetHeadbox()
+    {
+      lock (syncRoot)
+      {
+        CfmHeadboxDataPath headbox = GetSession().Headbox;
+        if (headbox == null)
+        {
+          throw new FaultException("The headbox is not open in this session");
+        }
+        return headbox;
+      }
+    }
+
+    #endregion
+
+    #region Sessions
+
+    private StudySession GetSession()
+    {
+      StudySession session;
+      if (!studySessions.TryGetValue(SessionId, out session))
+      {
+        throw new FaultException("No study is open in this session");
+      }
+      return session;
+    }
+
+    private StudySession GetRegularSession()
+    {
+      StudySession session = GetSession();
+      if (session.Item == null)
+      {
+        throw new FaultException("The session holds a destination study");
+      }
+      return session;
+    }
+
+    /// <summary>
+    /// Only a writer or a clinical (review) session changes a study; source sessions (export,
+    /// archiving) read it.
+    /// </summary>
+    private StudySession GetWritableSession()
+    {
+      StudySession session = GetSession();
+      if (session.AccessLevel != ECfmStudyAccessLevel.Writer && session.AccessLevel != ECfmStudyAccessLevel.Clinical)
+      {
+        throw new FaultException<CfmExceptionReadonlyAccessError>(new CfmExceptionReadonlyAccessError());
+      }
+      if (isMediumReadonly || locationConfiguration.IsReadonly)
+      {
+        throw new FaultException<CfmExceptionReadonlyMedium>(new CfmExceptionReadonlyMedium());
+      }
+      return session;
+    }
+
+    private StudySession GetWritableRegularSession()
+    {
+      StudySession session = GetWritableSession();
+      if (session.Item == null)
+      {
+        throw new FaultException<CfmExceptionReadonlyAccessError>(new CfmExceptionReadonlyAccessError());
+      }
+      return session;
+    }
+
+    #endregion
+
+    #region ICfmStudyWriter
+
+    private CfmStudiesStorageItem GetWriterStudy(string sessionId)
+    {
+      StudySession session;
+      return studySessions.TryGetValue(sessionId, out session) ? session.Item : null;
+    }
+
+    public void ProcessOnSamplingDataArrived(string sessionId, CfmDataFrame frameToWrite)
+    {
+      lock (syncRoot)
+      {
+        CfmStudiesStorageItem item = GetWriterStudy(sessionId);
+        if (item != null) item.WriteDataFrame(sessionId, frameToWrite);
+      }
+    }
+
+    public void ProcessOnSamplingStarted(string sessionId, byte savedConfigurationId, string dataPathConfiguration)
+    {
+      lock (syncRoot)
+      {
+        CfmStudiesStorageItem item = GetWriterStudy(sessionId);
+        if (item != null) item.SamplingStarted(savedConfigurationId, dataPathConfiguration);
+      }
+    }
+
+    public void ProcessOnUnexpectedStopSampling(string sessionId, byte savedConfigurationId, string dataPathConfiguration)
+    {
+      lock (syncRoot)
+      {
+        CfmStudiesStorageItem item = GetWriterStudy(sessionId);
+        if (item != null) item.SamplingStoppedUnexpectedly(sessionId, savedConfigurationId, dataPathConfiguration);
+      }
+    }
+
+    public void ProcessOnSamplingStopped(string sessionId)
+    {
+      lock (syncRoot)
+      {
+        CfmStudiesStorageItem item = GetWriterStudy(sessionId);
+        if (item != null) item.SamplingStopped();
+      }
+    }
+
+    public void ProcessOnFirmwareUploadEvent(string sessionId, int totalsize, int readbytes, bool okstatus, bool finished)
+    {
+      lock (syncRoot)
+      {
+        CfmStudiesStorageItem item = GetWriterStudy(sessionId);
+        if (item != null) item.FirmwareUploadEvent(totalsize, readbytes, okstatus, finished);
+      }
+    }
+
+    public void ProcessOnHeadboxCheckEvent(string sessionId, bool okstatus, bool finished)
+    {
+      lock (syncRoot)
+      {
+        CfmStudiesStorageItem item = GetWriterStudy(sessionId);
+        if (item != null) item.HeadboxCheckEvent(okstatus, finished);
+      }
+    }
+
+    #endregion
   }
 }
 

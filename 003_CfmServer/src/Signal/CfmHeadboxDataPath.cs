@@ -4,10 +4,8 @@ using System.Reflection;
 
 using CfmShared;
 using CfmShared.Data;
-using CfmShared.Data.Signals;
 using CfmShared.Headbox;
 using CfmShared.Processor;
-using CfmShared.ProtocolPropertyDefinitions;
 
 using NLog;
 

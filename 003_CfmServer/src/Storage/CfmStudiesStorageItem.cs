@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using CfmShared.Communications;
 using CfmShared.Data;
 using CfmShared.SharedSettings;
 using NLog;
@@ -55,7 +54,7 @@ namespace CfmServer.Storage
         /// </summary>
         private readonly Dictionary<string, CfmAlertItem> alertsRegistry = new Dictionary<string, CfmAlertItem>
         {
-            {"OperationMode", new CfmAlertItemOperationMode(ECfmAlertLevel.OK, ECfmOperationModeSubstage.SystemInitialization)},
+            {"OperationMode", new CfmAlertItemOperationMode(ECfmAlertLevel.Information, ECfmOperationModeSubstage.Initialization)},
             {"SignalQuality", new CfmAlertItemSignalQuality(CommonUserSettings.ImpedanceCautionTreshold, CommonUserSettings.ImpedanceWarningThreshold, CommonUserSettings.ImpedanceAlertHysteresisInSeconds)},
         };
 
@@ -96,7 +95,7 @@ namespace CfmServer.Storage
         {
             get
             {
-                ECfmStudyAccessLevel maximumAccessLevel = ECfmStudyAccessLevel.NotDefined;
+                ECfmStudyAccessLevel maximumAccessLevel = ECfmStudyAccessLevel.NoConnections;
                 foreach (ECfmStudyAccessLevel eAccessLevel in accessLevelsBySessionId.Values)
                 {
                     if (eAccessLevel > maximumAccessLevel)
@@ -128,7 +127,7 @@ namespace CfmServer.Storage
 
         private ECfmTransientStudyConnectionState CalculateTransientConnectionState()
         {
-            ECfmTransientStudyConnectionState connectionState = ECfmTransientStudyConnectionState.None;
+            ECfmTransientStudyConnectionState connectionState = ECfmTransientStudyConnectionState.NoConnections;
 
             foreach (ECfmStudyAccessLevel accessLevel in accessLevelsBySessionId.Values)
             {
@@ -136,17 +135,17 @@ namespace CfmServer.Storage
                 // sessions the result is None.
                 switch (accessLevel)
                 {
-                    case ECfmStudyAccessLevel.MedicalPerson:
-                        connectionState |= ECfmTransientStudyConnectionState.MedicalPerson;
+                    case ECfmStudyAccessLevel.Export:
+                        connectionState |= ECfmTransientStudyConnectionState.ExportConnected;
                         break;
-                    case ECfmStudyAccessLevel.MedicalSupervisionDevice:
-                        connectionState |= ECfmTransientStudyConnectionState.MedicalSupervisionDevice;
+                    case ECfmStudyAccessLevel.Clinical:
+                        connectionState |= ECfmTransientStudyConnectionState.ReviewConnected;
                         break;
-                    case ECfmStudyAccessLevel.Technical:
-                        connectionState |= ECfmTransientStudyConnectionState.TechnicalConnection;
+                    case ECfmStudyAccessLevel.Writer:
+                        connectionState |= ECfmTransientStudyConnectionState.WriterConnected;
                         break;
-                    case ECfmStudyAccessLevel.Observer:
-                        connectionState |= ECfmTransientStudyConnectionState.Observer;
+                    case ECfmStudyAccessLevel.Archiver:
+                        connectionState |= ECfmTransientStudyConnectionState.ArchiverConnected;
                         break;
                 }
             }
@@ -326,8 +325,8 @@ namespace CfmServer.Storage
                     // Only readers whose subscription includes every bit of DataEvents receive
                     // frames. A reader subscribed only to other types still gets alert, study info
                     // and connection count notifications.
-                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.DataEvents) ==
-                        ECfmStudyDataSubscriptionType.DataEvents)
+                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.StreamingData) ==
+                        ECfmStudyDataSubscriptionType.StreamingData)
                     {
                         callbackStoreItem.Value.StudyCallback.BeginOnDataFrameWritten(frameToWrite, NotifyOnDataFrameWrittenAsyncCallback, callbackStoreItem);
                     }
@@ -390,7 +389,7 @@ namespace CfmServer.Storage
             {
                 try
                 {
-                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.DataEvents) == ECfmStudyDataSubscriptionType.DataEvents)
+                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.StreamingData) == ECfmStudyDataSubscriptionType.StreamingData)
                     {
                         callbackStoreItem.Value.StudyCallback.BeginOnSamplingStarted(savedConfigurationId, configurationXml, NotifyOnSamplingStartedAsyncCallback, callbackStoreItem);
                     }
@@ -454,8 +453,8 @@ namespace CfmServer.Storage
                 {
                     // Commit notifications go only to readers subscribed to ExtendedDataEvents.
                     // DataEvents alone is not enough.
-                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.ExtendedDataEvents) ==
-                         ECfmStudyDataSubscriptionType.ExtendedDataEvents)
+                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.WriterBufferCommited) ==
+                         ECfmStudyDataSubscriptionType.WriterBufferCommited)
                     {
                         callbackStoreItem.Value.StudyCallback.BeginOnBuffersCommited(commitedStreams, NotifyOnBuffersCommitedAsyncCallback, callbackStoreItem);
                     }
@@ -507,8 +506,8 @@ namespace CfmServer.Storage
             {
                 try
                 {
-                    if ((callback.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.DataEvents) ==
-                        ECfmStudyDataSubscriptionType.DataEvents)
+                    if ((callback.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.StreamingData) ==
+                        ECfmStudyDataSubscriptionType.StreamingData)
                     {
                         callback.Value.StudyCallback.BeginOnSamplingStopped(NotifyOnSamplingStoppedAsyncCallback, callback);
                     }
@@ -574,7 +573,7 @@ namespace CfmServer.Storage
             // Levels are reset in place, and no notification is sent to clients.
             foreach (CfmAlertItem alert in alertsRegistry.Values)
             {
-                alert.AlertLevel = ECfmAlertLevel.OK;
+                alert.AlertLevel = ECfmAlertLevel.Information;
             }
         }
 
@@ -640,7 +639,7 @@ namespace CfmServer.Storage
             // left for DoWriteDataFrame.
             foreach (CfmStream stream in container)
             {
-                if (stream.Nature == ECfmStreamNature.DiscreteStream && stream.IsStorable)
+                if (stream.Nature == ECfmStreamNature.Discrete && stream.IsStorable)
                 {
                     createdDiscreteItems = true;
 
@@ -649,7 +648,7 @@ namespace CfmServer.Storage
 
                     // Remove the previous version of the item and merge its content into the new one.
                     bool deletedPreviousVersion = CfmFileSystemUtilities.DeletePreviousVersionOfDiscreteStreamItem(
-                        locationRootDirectory, StudyInfo, discreteStream.StreamId, discreteStream.Guid, discreteStream.UpdatePolicy == ECfmStreamUpdatePolicy.ContinousData,
+                        locationRootDirectory, StudyInfo, discreteStream.StreamId, discreteStream.Guid, discreteStream.UpdatePolicy == ECfmStreamUpdatePolicy.Merge,
                         out previousVersionOfItems);
 
                     // No previous version means nothing to merge, and the stream is written as is.
@@ -680,7 +679,7 @@ namespace CfmServer.Storage
 
                     // Compression runs on the thread pool, so this method returns before the file
                     // is compressed.
-                    if ((ECfmDataCompressionAlgorithm)stream.PreferedDataCompressionAlgorithm != ECfmDataCompressionAlgorithm.None)
+                    if ((ECfmDataCompressionAlgorithm)stream.PreferedDataCompressionAlgorithm != ECfmDataCompressionAlgorithm.NoCompression)
                     {
                         // Start compression in separate thread
                         ThreadPool.QueueUserWorkItem(CfmStream.CompressStream, new CfmStream.CompressionParameters(streamFullFileName, (ECfmDataCompressionAlgorithm)stream.PreferedDataCompressionAlgorithm, stream.LowCompressionTreshold));
@@ -760,7 +759,7 @@ namespace CfmServer.Storage
             bool modfiedDiscreteItems = false;
             foreach (CfmStream stream in container)
             {
-                if (stream.Nature == ECfmStreamNature.DiscreteStream && stream.IsStorable)
+                if (stream.Nature == ECfmStreamNature.Discrete && stream.IsStorable)
                 {
                     modfiedDiscreteItems = true;
                     CfmStreamDiscrete discreteStream = (CfmStreamDiscrete)stream;
@@ -786,7 +785,7 @@ namespace CfmServer.Storage
                         stream.WriteData(writer);
                     }
 
-                    if ((ECfmDataCompressionAlgorithm)stream.PreferedDataCompressionAlgorithm != ECfmDataCompressionAlgorithm.None)
+                    if ((ECfmDataCompressionAlgorithm)stream.PreferedDataCompressionAlgorithm != ECfmDataCompressionAlgorithm.NoCompression)
                     {
                         // Start compression in separate thread
                         ThreadPool.QueueUserWorkItem(CfmStream.CompressStream, new CfmStream.CompressionParameters(streamFullFileName, (ECfmDataCompressionAlgorithm)stream.PreferedDataCompressionAlgorithm, stream.LowCompressionTreshold));
@@ -854,7 +853,7 @@ namespace CfmServer.Storage
             bool deletedDiscreteItems = false;
             foreach (CfmStream stream in container)
             {
-                if (stream.Nature == ECfmStreamNature.DiscreteStream && stream.IsStorable)
+                if (stream.Nature == ECfmStreamNature.Discrete && stream.IsStorable)
                 {
                     deletedDiscreteItems = true;
 
@@ -985,8 +984,8 @@ namespace CfmServer.Storage
                 {
                     // Unexpected-stop notifications, like normal start and stop, go only to
                     // DataEvents subscribers.
-                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.DataEvents) ==
-                        ECfmStudyDataSubscriptionType.DataEvents)
+                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.StreamingData) ==
+                        ECfmStudyDataSubscriptionType.StreamingData)
                     {
                         callbackStoreItem.Value.StudyCallback.BeginOnUnexpectedStopSampling(savedConfigurationId, configurationXml, NotifyOnSamplingStoppedUnexpectedlyAsyncCallback, callbackStoreItem);
                     }
@@ -1049,7 +1048,7 @@ namespace CfmServer.Storage
             // the map.
             foreach (CfmStream stream in frameToWrite)
             {
-                if (stream.IsStorable && stream.Nature != ECfmStreamNature.DiscreteStream)
+                if (stream.IsStorable && stream.Nature != ECfmStreamNature.Discrete)
                 {
                     CfmStreamWriter streamWriter;
                     if (!streamWriters.TryGetValue(stream.StreamId, out streamWriter))
@@ -1101,8 +1100,8 @@ namespace CfmServer.Storage
             {
                 try
                 {
-                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.DataEvents) ==
-                        ECfmStudyDataSubscriptionType.DataEvents)
+                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.StreamingData) ==
+                        ECfmStudyDataSubscriptionType.StreamingData)
                     {
                         callbackStoreItem.Value.StudyCallback.BeginOnFirmwareUploadEvent(totalsize, readbytes, okstatus, finished, NotifyOnFirmwareUploadEventAsyncCallback, callbackStoreItem);
                     }
@@ -1143,8 +1142,8 @@ namespace CfmServer.Storage
             {
                 try
                 {
-                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.DataEvents) ==
-                        ECfmStudyDataSubscriptionType.DataEvents)
+                    if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.StreamingData) ==
+                        ECfmStudyDataSubscriptionType.StreamingData)
                     {
                         callbackStoreItem.Value.StudyCallback.BeginOnHeadboxCheckEvent(okstatus, finished, NotifyOnHeadboxCheckEventAsyncCallback, callbackStoreItem);
                     }
