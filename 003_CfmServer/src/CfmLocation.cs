@@ -351,7 +351,7 @@ namespace CfmServer
       catch (Exception ex)
       {
         log.Error("Cannot write the snapshot {0} <<{1}>>", filePath, ex.Message);
-        throw new FaultException<CfmExceptionErrorWritingFile>(new CfmExceptionErrorWritingFile(), ex.Message);
+        throw Fault(new CfmExceptionErrorWritingFile());
       }
       return Path.GetFileName(filePath);
     }
@@ -377,7 +377,7 @@ namespace CfmServer
         catch (Exception ex)
         {
           log.Error("Cannot write the report {0} <<{1}>>", filePath, ex.Message);
-          throw new FaultException<CfmExceptionErrorWritingFile>(new CfmExceptionErrorWritingFile(), ex.Message);
+          throw Fault(new CfmExceptionErrorWritingFile());
         }
         return Path.GetFileName(filePath);
       }
@@ -451,7 +451,7 @@ namespace CfmServer
         if (item.StudyInfo.StudyFlags.LifetimeFlag != ECfmStudyFlagLifetime.Trashed || item.CurrentAccessLevel != ECfmStudyAccessLevel.NoConnections ||
             !MoveToLazyDeleter(CfmFileSystemUtilities.GetStudyDirectory(locationRootDirectory, item.StudyInfo, ECfmStudyPersistenceTarget.RegularStudy)))
         {
-          throw new FaultException<CfmExceptionCannotDeleteStudy>(new CfmExceptionCannotDeleteStudy());
+          throw Fault(new CfmExceptionCannotDeleteStudy());
         }
         studies.Remove(studyGuid);
         OnStudiesChanged();
@@ -478,12 +478,22 @@ namespace CfmServer
 
     #region Helpers
 
+    private static FaultException<T> Fault<T>(T detail) where T : Exception
+    {
+      return new FaultException<T>(detail, detail.Message);
+    }
+
+    private static FaultException Fault(string reason)
+    {
+      return new FaultException(reason);
+    }
+
     private CfmStudiesStorageItem GetStudy(Guid studyGuid)
     {
       CfmStudiesStorageItem item;
       if (mediumState != ECfmLocationMediumState.Present || !studies.TryGetValue(studyGuid, out item))
       {
-        throw new FaultException(string.Format("Study {0} is not on this location", studyGuid));
+        throw Fault(string.Format("Study {0} is not on this location", studyGuid));
       }
       return item;
     }
@@ -496,7 +506,7 @@ namespace CfmServer
     {
       if (locationConfiguration.IsReadonly)
       {
-        throw new FaultException<CfmExceptionReadonlyAccessError>(new CfmExceptionReadonlyAccessError());
+        throw Fault(new CfmExceptionReadonlyAccessError());
       }
       CheckMediumWritable();
     }
@@ -505,7 +515,7 @@ namespace CfmServer
     {
       if (isMediumReadonly || locationConfiguration.IsReadonly || mediumState != ECfmLocationMediumState.Present)
       {
-        throw new FaultException<CfmExceptionReadonlyMedium>(new CfmExceptionReadonlyMedium());
+        throw Fault(new CfmExceptionReadonlyMedium());
       }
     }
 
@@ -529,7 +539,7 @@ namespace CfmServer
       catch (Exception ex)
       {
         studyInfo.StudyFlags = oldFlags;
-        throw new FaultException(ex.Message);
+        throw Fault(ex.Message);
       }
       item.UpdateStudyInfo(studyInfo);
       OnStudiesChanged();

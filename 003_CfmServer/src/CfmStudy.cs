@@ -323,7 +323,7 @@ namespace CfmServer
       {
         if (isMediumReadonly || locationConfiguration.IsReadonly || mediumState != ECfmLocationMediumState.Present)
         {
-          throw new FaultException<CfmExceptionErrorWritingFile>(new CfmExceptionErrorWritingFile());
+          throw Fault(new CfmExceptionErrorWritingFile());
         }
 
         CfmStudyInfo destination = original.Copy(isAsIs, destinationOrigin, deidentify);
@@ -338,7 +338,7 @@ namespace CfmServer
         if (studies.TryGetValue(destination.Guid, out existing) &&
             (existing.CurrentAccessLevel != ECfmStudyAccessLevel.NoConnections || existing.StudyInfo.LastModified > destination.LastModified))
         {
-          throw new FaultException<CfmExceptionCannotOverrideExistingStudy>(new CfmExceptionCannotOverrideExistingStudy());
+          throw Fault(new CfmExceptionCannotOverrideExistingStudy());
         }
 
         // A destination left by an earlier attempt goes first.
@@ -346,7 +346,7 @@ namespace CfmServer
         {
           if (!MoveToLazyDeleter(leftOver))
           {
-            throw new FaultException<CfmExceptionCannotDeleteStudy>(new CfmExceptionCannotDeleteStudy());
+            throw Fault(new CfmExceptionCannotDeleteStudy());
           }
         }
 
@@ -357,7 +357,7 @@ namespace CfmServer
         catch (Exception ex)
         {
           log.Error("Cannot write the destination study {0} <<{1}>>", destination.Guid, ex.Message);
-          throw new FaultException<CfmExceptionErrorWritingFile>(new CfmExceptionErrorWritingFile(), ex.Message);
+          throw Fault(new CfmExceptionErrorWritingFile());
         }
 
         studySessions[SessionId] = new StudySession { DestinationInfo = destination, AccessLevel = ECfmStudyAccessLevel.Writer };
@@ -370,7 +370,7 @@ namespace CfmServer
     {
       if (!CfmStudyAccessMatrix.CanConnect(item.CurrentAccessLevel, accessLevel))
       {
-        throw new FaultException<CfmExceptionSuccessiveAccessDenied>(new CfmExceptionSuccessiveAccessDenied());
+        throw Fault(new CfmExceptionSuccessiveAccessDenied());
       }
       string sessionId = SessionId;
       item.RegisterSessionAccessLevel(sessionId, accessLevel);
@@ -630,7 +630,7 @@ namespace CfmServer
         TimeSpan duration;
         if (!CfmFileSystemUtilities.TryParseStreamFileName(filePath, out start, out duration))
         {
-          throw new FaultException("Not a stream file: " + fileInfo.FullFilePath);
+          throw Fault("Not a stream file: " + fileInfo.FullFilePath);
         }
         return ReadDataFrame(new CfmDataStreamFileInfo(filePath, new CfmTimeInterval(start, duration)));
       }
@@ -667,7 +667,7 @@ namespace CfmServer
         }
         catch (Exception ex)
         {
-          throw new FaultException<CfmExceptionErrorReadingFile>(new CfmExceptionErrorReadingFile(), ex.Message);
+          throw Fault(new CfmExceptionErrorReadingFile());
         }
       }
     }
@@ -689,7 +689,7 @@ namespace CfmServer
         }
         catch (Exception ex)
         {
-          throw new FaultException<CfmExceptionErrorWritingFile>(new CfmExceptionErrorWritingFile(), ex.Message);
+          throw Fault(new CfmExceptionErrorWritingFile());
         }
       }
     }
@@ -771,7 +771,7 @@ namespace CfmServer
         }
         if (studySessions.Values.Any(s => s.Headbox != null))
         {
-          throw new FaultException<CfmExceptionSuccessiveAccessDenied>(new CfmExceptionSuccessiveAccessDenied());
+          throw Fault(new CfmExceptionSuccessiveAccessDenied());
         }
         session.Headbox = new CfmHeadboxDataPath(this, sessionId, locationConfiguration.LogicalHeadboxImplementation, culture);
       }
@@ -871,7 +871,7 @@ namespace CfmServer
         CfmHeadboxDataPath headbox = GetSession().Headbox;
         if (headbox == null)
         {
-          throw new FaultException("The headbox is not open in this session");
+          throw Fault("The headbox is not open in this session");
         }
         return headbox;
       }
@@ -886,7 +886,7 @@ namespace CfmServer
       StudySession session;
       if (!studySessions.TryGetValue(SessionId, out session))
       {
-        throw new FaultException("No study is open in this session");
+        throw Fault("No study is open in this session");
       }
       return session;
     }
@@ -896,7 +896,7 @@ namespace CfmServer
       StudySession session = GetSession();
       if (session.Item == null)
       {
-        throw new FaultException("The session holds a destination study");
+        throw Fault("The session holds a destination study");
       }
       return session;
     }
@@ -910,11 +910,11 @@ namespace CfmServer
       StudySession session = GetSession();
       if (session.AccessLevel != ECfmStudyAccessLevel.Writer && session.AccessLevel != ECfmStudyAccessLevel.Clinical)
       {
-        throw new FaultException<CfmExceptionReadonlyAccessError>(new CfmExceptionReadonlyAccessError());
+        throw Fault(new CfmExceptionReadonlyAccessError());
       }
       if (isMediumReadonly || locationConfiguration.IsReadonly)
       {
-        throw new FaultException<CfmExceptionReadonlyMedium>(new CfmExceptionReadonlyMedium());
+        throw Fault(new CfmExceptionReadonlyMedium());
       }
       return session;
     }
@@ -924,7 +924,7 @@ namespace CfmServer
       StudySession session = GetWritableSession();
       if (session.Item == null)
       {
-        throw new FaultException<CfmExceptionReadonlyAccessError>(new CfmExceptionReadonlyAccessError());
+        throw Fault(new CfmExceptionReadonlyAccessError());
       }
       return session;
     }
