@@ -114,9 +114,10 @@ namespace CfmTests
         /// A client channel of one contract (ICfmLocation or ICfmStudy), its callbacks going to the
         /// given object. The fixture closes it (aborts it if it faulted) at the end.
         /// </summary>
-        internal T Connect<T>(object callback)
+        internal T Connect<T>(object callback, TimeSpan? sendTimeout = null)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None, true);
+            binding.SendTimeout = sendTimeout ?? binding.SendTimeout;
             binding.MaxReceivedMessageSize = 10485760;
             binding.ReaderQuotas.MaxArrayLength = 1048576;
             DuplexChannelFactory<T> factory = new DuplexChannelFactory<T>(new InstanceContext(callback), binding,

@@ -581,28 +581,28 @@ namespace CfmServer
       }
     }
 
+    /// <summary>
+    /// Sent without a completion: under Mono, End on a callback channel's one-way call can block
+    /// its thread for ever. A dead channel throws from Begin and is dropped.
+    /// </summary>
     private void NotifyOnMediumStateChanged()
     {
       ECfmLocationMediumState state = mediumState;
-      NotifyLocationCallbacks(callback => callback.BeginOnMediumStateChanged(state, NotifyAsyncCallback(callback.EndOnMediumStateChanged), callback));
+      NotifyLocationCallbacks(callback => callback.BeginOnMediumStateChanged(state, null, null));
     }
 
     private void NotifyOnLocationInfoChanged()
     {
       CfmLocationInfo info = locationInfo;
-      NotifyLocationCallbacks(callback => callback.BeginOnLocationInfoChanged(info, NotifyAsyncCallback(callback.EndOnLocationInfoChanged), callback));
+      NotifyLocationCallbacks(callback => callback.BeginOnLocationInfoChanged(info, null, null));
     }
 
     private void NotifyOnStudiesListChanged()
     {
       CfmStudyInfo[] studiesList = studies.Values.Select(item => item.StudyInfo).ToArray();
-      NotifyLocationCallbacks(callback => callback.BeginOnStudiesListChanged(studiesList, NotifyAsyncCallback(callback.EndOnStudiesListChanged), callback));
+      NotifyLocationCallbacks(callback => callback.BeginOnStudiesListChanged(studiesList, null, null));
     }
 
-    /// <summary>
-    /// As CfmStudiesStorageItem notifies its readers: a callback whose Begin or End fails is
-    /// dropped.
-    /// </summary>
     private void NotifyLocationCallbacks(Action<ICfmLocationCallback> begin)
     {
       foreach (KeyValuePair<string, ICfmLocationCallback> callback in locationCallbacks.ToList())
@@ -617,28 +617,6 @@ namespace CfmServer
           locationCallbacks.Remove(callback.Key);
         }
       }
-    }
-
-    private AsyncCallback NotifyAsyncCallback(Action<IAsyncResult> end)
-    {
-      return result =>
-      {
-        try
-        {
-          end(result);
-        }
-        catch (Exception ex)
-        {
-          lock (syncRoot)
-          {
-            log.Error("Async call of a location callback terminated - removing. <<{0}>>", ex.Message);
-            foreach (string sessionId in locationCallbacks.Where(c => c.Value == result.AsyncState).Select(c => c.Key).ToList())
-            {
-              locationCallbacks.Remove(sessionId);
-            }
-          }
-        }
-      };
     }
 
     #endregion

@@ -276,6 +276,64 @@ namespace CfmServer
 
     private readonly Dictionary<string, StudySession> studySessions = new Dictionary<string, StudySession>();
 
+    /// <summary>
+    /// Under Mono, End on a callback channel's one-way call can block its thread for ever, and the
+    /// study item calls End from every completion: each call is sent without a completion here and
+    /// the item's completion runs at once. A dead channel still throws from Begin.
+    /// </summary>
+    private class StudyCallbackSender : ICfmStudyCallback
+    {
+      private readonly ICfmStudyCallback channel;
+
+      public StudyCallbackSender(ICfmStudyCallback channel)
+      {
+        this.channel = channel;
+      }
+
+      private static IAsyncResult Sent(IAsyncResult sent, AsyncCallback callback, object state)
+      {
+        IAsyncResult result = new SentResult(state);
+        if (callback != null) callback(result);
+        return result;
+      }
+
+      public IAsyncResult BeginOnStudyInfoChanged(CfmStudyInfo updatedStudyInfo, AsyncCallback callback, object state) { return Sent(channel.BeginOnStudyInfoChanged(updatedStudyInfo, null, null), callback, state); }
+      public void EndOnStudyInfoChanged(IAsyncResult iAsyncResult) { }
+      public IAsyncResult BeginOnDataFrameWritten(CfmDataFrame dataFrame, AsyncCallback callback, object state) { return Sent(channel.BeginOnDataFrameWritten(dataFrame, null, null), callback, state); }
+      public void EndOnDataFrameWritten(IAsyncResult iAsyncResult) { }
+      public IAsyncResult BeginOnDiscreteStreamElementCreated(CfmDataFrame dataFrame, AsyncCallback callback, object state) { return Sent(channel.BeginOnDiscreteStreamElementCreated(dataFrame, null, null), callback, state); }
+      public void EndOnDiscreteStreamElementCreated(IAsyncResult iAsyncResult) { }
+      public IAsyncResult BeginOnDiscreteStreamElementChanged(CfmDataFrame dataFrame, AsyncCallback callback, object state) { return Sent(channel.BeginOnDiscreteStreamElementChanged(dataFrame, null, null), callback, state); }
+      public void EndOnDiscreteStreamElementChanged(IAsyncResult iAsyncResult) { }
+      public IAsyncResult BeginOnDiscreteStreamElementDeleted(CfmDataFrame dataFrame, AsyncCallback callback, object state) { return Sent(channel.BeginOnDiscreteStreamElementDeleted(dataFrame, null, null), callback, state); }
+      public void EndOnDiscreteStreamElementDeleted(IAsyncResult iAsyncResult) { }
+      public IAsyncResult BeginOnAlertChanged(CfmAlertItem alertItem, AsyncCallback callback, object state) { return Sent(channel.BeginOnAlertChanged(alertItem, null, null), callback, state); }
+      public void EndOnAlertChanged(IAsyncResult iAsyncResult) { }
+      public IAsyncResult BeginOnBuffersCommited(string[] commitedForStreams, AsyncCallback callback, object state) { return Sent(channel.BeginOnBuffersCommited(commitedForStreams, null, null), callback, state); }
+      public void EndOnBuffersCommited(IAsyncResult iAsyncResult) { }
+      public IAsyncResult BeginOnNumberOfExternalConnectionsChanged(int newNumber, AsyncCallback callback, object state) { return Sent(channel.BeginOnNumberOfExternalConnectionsChanged(newNumber, null, null), callback, state); }
+      public void EndOnNumberOfExternalConnectionsChanged(IAsyncResult iAsyncResult) { }
+      public IAsyncResult BeginOnSamplingStarted(byte savedConfigurationId, string dataPathConfiguration, AsyncCallback callback, object state) { return Sent(channel.BeginOnSamplingStarted(savedConfigurationId, dataPathConfiguration, null, null), callback, state); }
+      public void EndOnSamplingStarted(IAsyncResult iar) { }
+      public IAsyncResult BeginOnUnexpectedStopSampling(byte savedConfigurationId, string dataPathConfiguration, AsyncCallback callback, object state) { return Sent(channel.BeginOnUnexpectedStopSampling(savedConfigurationId, dataPathConfiguration, null, null), callback, state); }
+      public void EndOnUnexpectedStopSampling(IAsyncResult iar) { }
+      public IAsyncResult BeginOnSamplingStopped(AsyncCallback callback, object state) { return Sent(channel.BeginOnSamplingStopped(null, null), callback, state); }
+      public void EndOnSamplingStopped(IAsyncResult iar) { }
+      public IAsyncResult BeginOnFirmwareUploadEvent(int totalsize, int readbytes, bool okstatus, bool finished, AsyncCallback callback, object state) { return Sent(channel.BeginOnFirmwareUploadEvent(totalsize, readbytes, okstatus, finished, null, null), callback, state); }
+      public void EndOnFirmwareUploadEvent(IAsyncResult iar) { }
+      public IAsyncResult BeginOnHeadboxCheckEvent(bool okstatus, bool finished, AsyncCallback callback, object state) { return Sent(channel.BeginOnHeadboxCheckEvent(okstatus, finished, null, null), callback, state); }
+      public void EndOnHeadboxCheckEvent(IAsyncResult iar) { }
+    }
+
+    private class SentResult : IAsyncResult
+    {
+      public SentResult(object state) { AsyncState = state; }
+      public object AsyncState { get; private set; }
+      public WaitHandle AsyncWaitHandle { get { return new ManualResetEvent(true); } }
+      public bool CompletedSynchronously { get { return true; } }
+      public bool IsCompleted { get { return true; } }
+    }
+
     #region Session initializing operations
 
     public CfmStudyInfo CreateStudy(CfmStudyInfo studyInformation)
@@ -374,7 +432,7 @@ namespace CfmServer
       }
       string sessionId = SessionId;
       item.RegisterSessionAccessLevel(sessionId, accessLevel);
-      item.AddReaderCallback(sessionId, OperationContext.Current.GetCallbackChannel<ICfmStudyCallback>(), subscriptionTypes);
+      item.AddReaderCallback(sessionId, new StudyCallbackSender(OperationContext.Current.GetCallbackChannel<ICfmStudyCallback>()), subscriptionTypes);
       StudySession session = new StudySession { Item = item, AccessLevel = accessLevel };
       studySessions[sessionId] = session;
       WatchSessionEnd();
