@@ -142,7 +142,11 @@ namespace CfmTests
             }
         }
 
-        public void Dispose()
+        /// <summary>
+        /// Closes the clients connected so far (aborts the faulted ones). Mono's service host takes
+        /// a few sessions at a time only, so a test class calls this after each test.
+        /// </summary>
+        public void CloseClients()
         {
             lock (channels)
             {
@@ -160,7 +164,13 @@ namespace CfmTests
                         channel.Abort();
                     }
                 }
+                channels.Clear();
             }
+        }
+
+        public void Dispose()
+        {
+            CloseClients();
             manager.StopHosting();
             manager.WaitForStop();
             try

@@ -18,7 +18,7 @@ namespace CfmTests
     /// 003_CfmServer, ICfmLocation: a client on localhost against the server as Main starts it.
     /// </summary>
     [Collection("CfmShared machine-wide files")]
-    public class ServerLocationTests : IClassFixture<ServerLocationTests.Server>
+    public class ServerLocationTests : IClassFixture<ServerLocationTests.Server>, IDisposable
     {
         public class Server : ServerFixture
         {
@@ -34,6 +34,11 @@ namespace CfmTests
             this.server = server;
             location = server.Connect<ICfmLocation>(callback);
             location.Initialize();
+        }
+
+        public void Dispose()
+        {
+            server.CloseClients();
         }
 
         /// <summary>

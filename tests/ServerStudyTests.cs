@@ -15,7 +15,7 @@ namespace CfmTests
     /// 003_CfmServer, ICfmStudy: clients on localhost against the server as Main starts it.
     /// </summary>
     [Collection("CfmShared machine-wide files")]
-    public class ServerStudyTests : IClassFixture<ServerStudyTests.Server>
+    public class ServerStudyTests : IClassFixture<ServerStudyTests.Server>, IDisposable
     {
         public class Server : ServerFixture
         {
@@ -32,6 +32,11 @@ namespace CfmTests
             this.server = server;
             writer = server.Connect<ICfmStudy>(writerCallback);
             study = writer.CreateStudy(new CfmStudyInfo(ECfmStudyOrigin.Original) { LastName = "Writer", FirstName = "Anna", RecordId = "R1" });
+        }
+
+        public void Dispose()
+        {
+            server.CloseClients();
         }
 
         private static CfmDataFrame Marker(DateTime time, string name, out CfmStreamMarkers marker)
