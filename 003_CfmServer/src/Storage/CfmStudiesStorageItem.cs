@@ -89,7 +89,7 @@ namespace CfmServer.Storage
 
         /// <summary>
         /// This is the highest access level among the registered sessions, based on the enum's
-        /// ordering. With no sessions it yields NotDefined.
+        /// ordering. With no sessions it yields NoConnections.
         /// </summary>
         internal ECfmStudyAccessLevel CurrentAccessLevel
         {
@@ -131,7 +131,7 @@ namespace CfmServer.Storage
 
             foreach (ECfmStudyAccessLevel accessLevel in accessLevelsBySessionId.Values)
             {
-                // Access levels with no case here, such as NotDefined, add no flag. With no
+                // Access levels with no case here, such as NoConnections, add no flag. With no
                 // sessions the result is None.
                 switch (accessLevel)
                 {
@@ -322,7 +322,7 @@ namespace CfmServer.Storage
             {
                 try
                 {
-                    // Only readers whose subscription includes every bit of DataEvents receive
+                    // Only readers whose subscription includes every bit of StreamingData receive
                     // frames. A reader subscribed only to other types still gets alert, study info
                     // and connection count notifications.
                     if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.StreamingData) ==
@@ -451,8 +451,8 @@ namespace CfmServer.Storage
             {
                 try
                 {
-                    // Commit notifications go only to readers subscribed to ExtendedDataEvents.
-                    // DataEvents alone is not enough.
+                    // Commit notifications go only to readers subscribed to WriterBufferCommited.
+                    // StreamingData alone is not enough.
                     if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.WriterBufferCommited) ==
                          ECfmStudyDataSubscriptionType.WriterBufferCommited)
                     {
@@ -983,7 +983,7 @@ namespace CfmServer.Storage
                 try
                 {
                     // Unexpected-stop notifications, like normal start and stop, go only to
-                    // DataEvents subscribers.
+                    // StreamingData subscribers.
                     if ((callbackStoreItem.Value.SubscriptionTypes & ECfmStudyDataSubscriptionType.StreamingData) ==
                         ECfmStudyDataSubscriptionType.StreamingData)
                     {
@@ -1078,7 +1078,7 @@ namespace CfmServer.Storage
         }
 
         /// <summary>
-        /// Firmware upload progress is forwarded unchanged, and only to DataEvents subscribers.
+        /// Firmware upload progress is forwarded unchanged, and only to StreamingData subscribers.
         /// </summary>
         internal void FirmwareUploadEvent(int totalsize, int readbytes, bool okstatus, bool finished)
         {
@@ -1086,7 +1086,7 @@ namespace CfmServer.Storage
         }
 
         /// <summary>
-        /// Headbox check results are forwarded unchanged, and only to DataEvents subscribers.
+        /// Headbox check results are forwarded unchanged, and only to StreamingData subscribers.
         /// </summary>
         internal void HeadboxCheckEvent(bool okstatus, bool finished)
         {
