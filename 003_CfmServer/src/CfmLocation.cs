@@ -244,20 +244,17 @@ namespace CfmServer
     private void DoDisconnect()
     {
       CfmLocationInfoWatcher oldWatcher;
-      List<CfmHeadboxDataPath> headboxes;
+      List<string> headboxSessions;
       lock (syncRoot)
       {
         oldWatcher = watcher;
         watcher = null;
-        headboxes = studySessions.Values.Where(s => s.Headbox != null).Select(s => s.Headbox).ToList();
-        foreach (StudySession session in studySessions.Values)
-        {
-          session.Headbox = null;
-        }
+        headboxSessions = studySessions.Where(s => s.Value.Headbox != null).Select(s => s.Key).ToList();
       }
-      foreach (CfmHeadboxDataPath headbox in headboxes)
+      // As when the session closes its study: sampling is stopped and the headbox closed.
+      foreach (string sessionId in headboxSessions)
       {
-        CloseHeadbox(headbox);
+        EndStudySession(sessionId);
       }
       if (oldWatcher != null)
       {

@@ -833,15 +833,16 @@ namespace CfmServer
         }
         session.Headbox = new CfmHeadboxDataPath(this, sessionId, locationConfiguration.LogicalHeadboxImplementation, culture);
       }
-      if (session.Headbox.OpenConnection())
+      CfmHeadboxDataPath headbox = session.Headbox;
+      if (headbox.OpenConnection())
       {
         return true;
       }
       lock (syncRoot)
       {
-        CloseHeadbox(session.Headbox);
         session.Headbox = null;
       }
+      CloseHeadbox(headbox);
       return false;
     }
 
