@@ -527,8 +527,8 @@ namespace CfmShared.Data
             if (evt != null)
             {
                 ECfmAlertLevel a = AlertLevel;
-                // Any trigger value other than DetectorTriggerOn is treated as a seizure end.
-                if (evt.CurrentTrigger == ECfmDetectorTrigger.DetectorTriggerOn)
+                // Any trigger value other than StartOrHartbeat is treated as a seizure end.
+                if (evt.CurrentTrigger == CfmStreamDetectorNSZ.EventTrigger.StartOrHartbeat)
                 {
                     isOperationSettingChanged = ProcessStartOfSeizure(evt, ref a);
                 }
