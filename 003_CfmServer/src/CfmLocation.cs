@@ -315,7 +315,7 @@ namespace CfmServer
     {
       lock (syncRoot)
       {
-        locationCallbacks[SessionId] = OperationContext.Current.GetCallbackChannel<ICfmLocationCallback>();
+        locationCallbacks[SessionId] = CfmCallbackChannel<ICfmLocationCallback>.Wrap(OperationContext.Current.GetCallbackChannel<ICfmLocationCallback>());
       }
     }
 

@@ -374,7 +374,7 @@ namespace CfmServer
       }
       string sessionId = SessionId;
       item.RegisterSessionAccessLevel(sessionId, accessLevel);
-      item.AddReaderCallback(sessionId, OperationContext.Current.GetCallbackChannel<ICfmStudyCallback>(), subscriptionTypes);
+      item.AddReaderCallback(sessionId, CfmCallbackChannel<ICfmStudyCallback>.Wrap(OperationContext.Current.GetCallbackChannel<ICfmStudyCallback>()), subscriptionTypes);
       StudySession session = new StudySession { Item = item, AccessLevel = accessLevel };
       studySessions[sessionId] = session;
       WatchSessionEnd();

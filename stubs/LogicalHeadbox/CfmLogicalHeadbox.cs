@@ -219,12 +219,12 @@ namespace CfmLogicalHeadbox
         }
 
         /// <summary>
-        /// An electrode impedance drifting over 40 seconds between about 5 and 45 ohms (plus 2 ohms
-        /// a channel); inside the 0 to 25000 ohms of CfmStreamImpedance.
+        /// An electrode impedance drifting over 40 seconds between about 1 and 9 kOhm (plus 1 kOhm a
+        /// channel); inside the 0 to 25000 ohms of CfmStreamImpedance.
         /// </summary>
         private static double Impedance(int channel, double t)
         {
-            return 20 + 2 * channel + 15 * Math.Sin(2 * Math.PI * t / 40);
+            return 5000 + 1000 * channel + 4000 * Math.Sin(2 * Math.PI * t / 40);
         }
 
         /// <summary>
