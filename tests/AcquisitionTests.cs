@@ -69,7 +69,7 @@ namespace CfmTests
             CfmDataFrame[] stored = study.GetStudyDataForTimeFrame("TimelineCfm", new CfmTimeInterval(first.AddSeconds(-30), TimeSpan.FromMinutes(2)));
             CfmTimelineSlice[] slices = stored.SelectMany(frame => (CfmStreamCfmTimeline)frame["TimelineCfm"]).ToArray();
             Assert.NotEmpty(slices);
-            Assert.Equal(CfmWellKnownData.GetAlignedFrameStart(first), slices[0].TimeFrame.Start.ToUniversalTime());
+            Assert.Equal(CfmWellKnownData.GetAlignedFrameStart(first), slices[0].TimeFrame.Start);
             Assert.All(slices, slice => Assert.True(slice["CrossCfmHistogram"].NumberOfSamples > 0));
             study.CloseHeadbox();
             study.CloseStudy();
@@ -86,10 +86,13 @@ namespace CfmTests
             study.UploadFirmware();
             study.HeadboxCheck();
 
-            ServerFixture.WaitUntil(() => callback.Count("HeadboxCheckEvent") == 1);
+            // The upload ends when all its bytes are read.
+            ServerFixture.WaitUntil(() =>
+            {
+                lock (callback.Received)
+                    return callback.Payloads.OfType<int[]>().Any(upload => upload[1] == upload[0]) && callback.Count("HeadboxCheckEvent") == 1;
+            });
             Assert.Equal(new[] { true, true }, callback.Last<bool[]>("HeadboxCheckEvent"));
-            int[] upload = callback.Last<int[]>("FirmwareUploadEvent");
-            Assert.Equal(upload[0], upload[1]);
             study.CloseHeadbox();
             study.CloseStudy();
         }
