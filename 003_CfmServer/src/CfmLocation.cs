@@ -312,7 +312,7 @@ namespace CfmServer
     {
       lock (syncRoot)
       {
-        locationCallbacks[SessionId] = OperationContext.Current.GetCallbackChannel<ICfmLocationCallback>();
+        locationCallbacks[SessionId] = CfmCallbackChannel<ICfmLocationCallback>.Wrap(OperationContext.Current.GetCallbackChannel<ICfmLocationCallback>());
       }
     }
 
@@ -579,8 +579,8 @@ namespace CfmServer
     }
 
     /// <summary>
-    /// Sent without a completion: under Mono, End on a callback channel's one-way call can block
-    /// its thread for ever. A dead channel throws from Begin and is dropped.
+    /// The callbacks are CfmCallbackChannel wrappers, which finish each call themselves; a dead
+    /// channel throws from Begin and is dropped.
     /// </summary>
     private void NotifyOnMediumStateChanged()
     {
