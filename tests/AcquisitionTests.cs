@@ -29,6 +29,7 @@ namespace CfmTests
     /// Acquisition: the headbox through the server's data path into a stored, processed study; then
     /// the data path's rules on frames of the test's own.
     /// </summary>
+    [Collection("CfmShared machine-wide files")]
     public class AcquisitionTests : IClassFixture<HeadboxServerFixture>
     {
         private readonly HeadboxServerFixture server;

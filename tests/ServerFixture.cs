@@ -24,6 +24,13 @@ namespace CfmTests
     {
         private static readonly object configurationLock = new object();
 
+        static ServerFixture()
+        {
+            // Each server runs a USB monitor form on a thread of its own; Mono's X input method
+            // support can crash when two UI threads create their input contexts at once.
+            Environment.SetEnvironmentVariable("MONO_WINFORMS_XIM_STYLE", "disabled");
+        }
+
         private readonly CfmStorageServerManager manager;
         private readonly List<ICommunicationObject> channels = new List<ICommunicationObject>();
 
@@ -70,7 +77,14 @@ namespace CfmTests
                     else
                         File.Delete(file);
                 }
+                // Started one at a time: two servers starting at once in one process could leave
+                // one USB monitor form without its window under Mono.
+                Start(port);
             }
+        }
+
+        private void Start(int port)
+        {
             manager.StartHosting(CfmCultureEnvironment.GetUICulture());
             WaitUntil(() =>
             {
