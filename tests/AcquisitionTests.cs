@@ -61,6 +61,7 @@ namespace CfmTests
                     return callback.Payloads.OfType<CfmDataFrame>().Where(f => f["CrossEeg"] != null).ToList();
             };
             ServerFixture.WaitUntil(() => eegFrames().Count >= 2);
+            Assert.Equal(ECfmAlertLevel.Information, study.GetAlerts().OfType<CfmAlertItemSignalQuality>().Single().AlertLevel);
             study.StopSampling();
             ServerFixture.WaitUntil(() => callback.Count("SamplingStopped") == 1);
 

@@ -48,7 +48,8 @@ namespace CfmTests
         internal ServerFixture(int port, bool isReadonly, string logicalHeadboxImplementation, ECfmLocationType locationType)
         {
             Port = port;
-            Folder = Path.Combine(Path.GetTempPath(), "CfmServerTest_" + port + "_" + Guid.NewGuid().ToString("N"));
+            // With a backslash, as the default configuration writes its root path.
+            Folder = Path.GetTempPath() + "CfmServerTest\\" + port + "_" + Guid.NewGuid().ToString("N");
             if (locationType != ECfmLocationType.NetworkShare)
                 Directory.CreateDirectory(Folder);
 

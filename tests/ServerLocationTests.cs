@@ -142,7 +142,8 @@ namespace CfmTests
 
             string name = location.SaveSnapshot(png, "bed 4");
 
-            using (Bitmap saved = new Bitmap(Path.Combine(server.Folder, name)))
+            using (Stream file = File.OpenRead(Path.Combine(server.Folder, name)))
+            using (Bitmap saved = new Bitmap(file))
             {
                 Assert.Equal(40, saved.Width);
                 Assert.Equal(Color.Red.ToArgb(), saved.GetPixel(3, 4).ToArgb());

@@ -134,6 +134,26 @@ namespace CfmTests
             Assert.Equal(location.Port, back.Port);
         }
 
+        [Fact]
+        public void ServiceLocationsOfThePreviousVersionAreUpgradedWithTheirLocations()
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "Service", "3.1.2"));
+            File.WriteAllText(Path.Combine(folder, "Service", "3.1.2", "locations.config"),
+                "<LocationsConfiguration schemaVersion=\"3.1.2\"><Locations>" +
+                "<Location isReadonly=\"False\" isActive=\"True\" isHosted=\"True\" isRemovable=\"False\" name=\"ward\" address=\"\" port=\"26005\" " +
+                "rootPath=\"/tmp/ward\" description=\"Ward\" clientDescription=\"Ward\" exposeMex=\"False\" isArchiveDestination=\"True\" " +
+                "locationType=\"LocalHardDrive\" allowStudiesOverride=\"False\" cuotaCautionThresholdMegabytes=\"4096\" " +
+                "cuotaWarningThresholdMegabytes=\"1024\" logicalHeadboxImplementation=\"\" /></Locations></LocationsConfiguration>");
+
+            var upgraded = new CfmLocationsConfiguration(folder, ECfmApplicationContext.Service, typeof(CommonLocalSettings).Assembly.GetName().Version);
+            upgraded.Load();
+
+            ICfmLocationConfigurationElement location = upgraded.Locations.Cast<ICfmLocationConfigurationElement>().Single();
+            Assert.Equal("ward", location.Name);
+            Assert.Equal(26005, location.Port);
+            Assert.True(File.Exists(Path.Combine(folder, "Service", "3.1.3", "locations.config")));
+        }
+
         private class RightsPage : Panel, ICfmUserRightsParticipant
         {
             public int RightsDisplayOrder { get; set; }

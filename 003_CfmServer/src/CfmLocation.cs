@@ -340,9 +340,10 @@ namespace CfmServer
       try
       {
         using (Image image = Image.FromStream(new MemoryStream(serializedImage)))
+        using (FileStream stream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
         {
           CfmSnapshotImageHelper.SetSnapshotMetadata(image, description);
-          image.Save(filePath, ImageFormat.Png);
+          image.Save(stream, ImageFormat.Png);
         }
       }
       catch (Exception ex)

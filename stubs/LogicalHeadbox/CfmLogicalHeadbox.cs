@@ -3,7 +3,8 @@
 // (CfmHeadboxDataPath) when a location names it in logicalHeadboxImplementation. It opens no
 // device: "connected" is a flag, the firmware never needs an update, the check always passes, and
 // sampling makes, on its own thread, one frame a second of a deterministic signal: EEG at 200 Hz
-// (volts) for each Eeg source and impedance at 100 Hz (ohms) for each Impedance source of the
+// (volts) for each Eeg source and impedance at 100 Hz (kOhm, the unit of the impedance thresholds
+// in CommonUserSettings and of the signal-quality alert) for each Impedance source of the
 // data path configuration's SiteMatrix.
 using System;
 using System.Collections.Generic;
@@ -199,10 +200,10 @@ namespace CfmLogicalHeadbox
 
             foreach (string source in this.impedanceSources)
             {
-                double[] ohms = new double[100];
-                for (int i = 0; i < ohms.Length; ++i)
-                    ohms[i] = Impedance(ChannelNumber(source), second + i / 100.0);
-                frame.AddStreamBuffer(new CfmStreamImpedance(source, ohms));
+                double[] kiloOhms = new double[100];
+                for (int i = 0; i < kiloOhms.Length; ++i)
+                    kiloOhms[i] = Impedance(ChannelNumber(source), second + i / 100.0);
+                frame.AddStreamBuffer(new CfmStreamImpedance(source, kiloOhms));
             }
 
             return frame;
@@ -219,12 +220,12 @@ namespace CfmLogicalHeadbox
         }
 
         /// <summary>
-        /// An electrode impedance drifting over 40 seconds between about 1 and 9 kOhm (plus 1 kOhm a
-        /// channel); inside the 0 to 25000 ohms of CfmStreamImpedance.
+        /// An electrode impedance in kOhm drifting over 40 seconds between about 1 and 9 (plus 1 a
+        /// channel); below the 25 kOhm caution threshold by default.
         /// </summary>
         private static double Impedance(int channel, double t)
         {
-            return 5000 + 1000 * channel + 4000 * Math.Sin(2 * Math.PI * t / 40);
+            return 5 + channel + 4 * Math.Sin(2 * Math.PI * t / 40);
         }
 
         /// <summary>
