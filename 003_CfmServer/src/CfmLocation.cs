@@ -340,10 +340,10 @@ namespace CfmServer
       try
       {
         using (Image image = Image.FromStream(new MemoryStream(serializedImage)))
-        using (FileStream stream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
         {
           CfmSnapshotImageHelper.SetSnapshotMetadata(image, description);
-          image.Save(stream, ImageFormat.Png);
+          using (FileStream stream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+            image.Save(stream, ImageFormat.Png);
         }
       }
       catch (Exception ex)
