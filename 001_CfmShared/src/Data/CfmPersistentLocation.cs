@@ -14,6 +14,8 @@ namespace CfmShared.Data
 		public CfmPersistentLocation(String locationId, Int64 capacity, Int64 freeSpace)
 		{
 			this.LocationId = locationId;
+			this.capacity = capacity;
+			this.freeSpace = freeSpace;
 		}
 
 		public override string ToString()
