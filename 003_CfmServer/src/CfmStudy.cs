@@ -636,9 +636,6 @@ namespace CfmServer
       }
     }
 
-    /// <summary>
-    /// FromFile(..., true, true) would decompress a continuous stream twice.
-    /// </summary>
     private static CfmDataFrame ReadDataFrame(CfmDataStreamFileInfo fileInfo)
     {
       CfmDataFrame frame = new CfmDataFrame(fileInfo.FileTimeInterval.Start);

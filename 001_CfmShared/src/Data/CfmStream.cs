@@ -42,14 +42,15 @@ namespace CfmShared.Data
 			if (compressionParametersSetName != null && 
 				!compressionParametersSet.ContainsKey(this.CompressionParametersSettingsName))
 			{
-				CompressionParameters parameters = CompressionParameters.FromSettings(this.CompressionParametersSettingsName);
-				compressionParametersSet.Add(compressionParametersSetName, parameters);
+				compressionParametersSet.Add(compressionParametersSetName, CompressionParameters.FromSettings(this.CompressionParametersSettingsName));
+			}
 
-				if (parameters != null)
-				{
-					this.PreferedDataCompressionAlgorithm = (byte)parameters.preferedAlgorithm;
-					this.LowCompressionTreshold = parameters.lowCompressionTreshold;
-				}
+			CompressionParameters parameters = compressionParametersSetName != null ? compressionParametersSet[compressionParametersSetName] : null;
+
+			if (parameters != null)
+			{
+				this.PreferedDataCompressionAlgorithm = (byte)parameters.preferedAlgorithm;
+				this.LowCompressionTreshold = parameters.lowCompressionTreshold;
 			}
 		}
 
@@ -147,7 +148,10 @@ namespace CfmShared.Data
 
 			if (adjustTimeIntervalForContinuousStreams && streamInfo is CfmStreamDouble)
 			{
-				streamInfo.DecompressData();
+				if (streamInfo.rawStreamData != null)
+				{
+					streamInfo.DecompressData();
+				}
 				streamInfo.BufferInterval = TimeSpan.FromSeconds((streamInfo as CfmStreamDouble).Count / streamInfo.Frequency);
 			}
 			else
@@ -766,7 +770,7 @@ namespace CfmShared.Data
 					binaryWriter.Write((Int32)longDataItem);
 					break;
 				case ECfmIntegerTypeSize.EightBytes:
-					binaryWriter.Write((Int64)longDataItem);
+					binaryWriter.Write(longDataItem >= Int64.MaxValue ? Int64.MaxValue : (Int64)longDataItem);
 					break;
 				default:
 					throw new ApplicationException("Invalid type member encountered in CfmStreamDouble.WriteDataItem.");
