@@ -129,9 +129,11 @@ namespace CfmTests
             byte[] content = source.ReadFile("StudyMarkers", file);
 
             ICfmStudy copy = server.Connect<ICfmStudy>(new RecordingCallback());
+            original.DateOfBirthUtc = new DateTime(2024, 2, 29, 0, 0, 0, DateTimeKind.Utc);
             CfmStudyInfo destination = copy.CreateDestinationStudy(original, ECfmStudyOrigin.CopyDestination, false, true);
             Assert.NotEqual(study.Guid, destination.Guid);
             Assert.Equal("XXXXXX", destination.LastName);
+            Assert.Null(destination.DateOfBirthUtc);
             Assert.Equal(study.Guid, destination.Ancestors.Single().StudyGuid);
             copy.WriteFile("StudyMarkers", file, content);
             Assert.True(copy.StreamExists("StudyMarkers"));

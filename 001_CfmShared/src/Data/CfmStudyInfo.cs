@@ -382,12 +382,14 @@ namespace CfmShared.Data
         /// </summary>
         private void DeidentifyStudy()
         {
-            // Each value is replaced by the same number of 'X' characters, so the length is kept.
+            // Each name and the record id are replaced by the same number of 'X' characters, so the length is kept.
             // For example, a last name of 5 letters becomes "XXXXX". A null name, first name or
             // record id throws here.
             LastName = new string('X', LastName.Length);
             FirstName = new string('X', FirstName.Length);
             RecordId = new string('X', RecordId.Length);
+            DateOfBirthUtc = null;
+            TimeOfBirthUtc = null;
         }
 
         /// <summary>
