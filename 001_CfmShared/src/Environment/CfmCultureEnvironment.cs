@@ -112,9 +112,9 @@ namespace CfmShared.Environment
             int start = 0;
             foreach (String token in tokens)
             {
-                // Finds the first occurrence of the token text, so a token repeated earlier in the
-                // pattern resolves to that earlier position.
-                int index = customLongTimePattern.IndexOf(token);
+                // Finds the token text at or after the end of the previous token, so a token
+                // repeated earlier in the pattern resolves to its own position.
+                int index = customLongTimePattern.IndexOf(token, start);
 
                 foreach (char[] charSet in charSets)
                 {
