@@ -100,8 +100,8 @@ namespace CfmShared.Helpers
             // round trip through GetPropertyItemString.
             item.Type = (short)PropertyTagType.ASCII;
             item.Id = (int)id;
-            item.Value = encoder.GetBytes(stringData);
-            // Len counts one extra byte for a terminating zero that Value does not contain; the
+            item.Value = encoder.GetBytes(stringData + "\0");
+            // Len counts one extra byte for the terminating zero appended to Value; the
             // reader drops that last byte again.
             item.Len = encoder.GetByteCount(stringData) + 1;
             targetImage.SetPropertyItem(item);
@@ -226,7 +226,7 @@ namespace CfmShared.Helpers
 
             string directory = Path.GetDirectoryName(filePath);
             // Creates missing folders so the first snapshot in a new location can be written.
-            if (!Directory.Exists(directory)) { Directory.CreateDirectory(directory); }
+            if (!String.IsNullOrEmpty(directory) && !Directory.Exists(directory)) { Directory.CreateDirectory(directory); }
 
             // FileMode.Create truncates any existing file at this path.
             using (FileStream stream = new FileStream(filePath, FileMode.Create))
