@@ -151,6 +151,7 @@ namespace CfmTests
             ICfmLocationConfigurationElement location = upgraded.Locations.Cast<ICfmLocationConfigurationElement>().Single();
             Assert.Equal("ward", location.Name);
             Assert.Equal(26005, location.Port);
+            Assert.False(location.AllowStudiesOverride);
             Assert.True(File.Exists(Path.Combine(folder, "Service", "3.1.3", "locations.config")));
         }
 

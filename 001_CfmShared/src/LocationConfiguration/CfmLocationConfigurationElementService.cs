@@ -79,7 +79,7 @@ namespace CfmShared.LocationConfiguration
             bool succeeded = true;
             try
             {
-                // Only isReadonly is optional; every other attribute read below must be present.
+                // Only isReadonly and allowStudiesOverride are optional; every other attribute read below must be present.
                 if (node.Attributes[EXTERNAL_IsReadonly] == null)
                 {
                     // IsReadonly attribute may not be available in locations.Senza files.
@@ -107,8 +107,12 @@ namespace CfmShared.LocationConfiguration
                 // The text must match an ECfmLocationType member name, which is how ToXml writes
                 // it.
                 this.LocationType = (ECfmLocationType)Enum.Parse(typeof(ECfmLocationType), node.Attributes[EXTERNAL_LocationType].Value);
-                // allowStudiesOverride is written by ToXml but never read here, so a loaded
-                // element keeps its default of true.
+                // allowStudiesOverride may be absent from older files; a loaded element then
+                // keeps its default of true.
+                if (node.Attributes[EXTERNAL_AllowStudiesOverride] != null)
+                {
+                    this.AllowStudiesOverride = bool.Parse(node.Attributes[EXTERNAL_AllowStudiesOverride].Value);
+                }
                 this.QuotaCautionThresholdMegabytes = int.Parse(node.Attributes[EXTERNAL_QuotaCautionThresholdMegabytes].Value);
                 this.QuotaWarningThresholdMegabytes= int.Parse(node.Attributes[EXTERNAL_QuotaWarningThresholdMegabytes].Value);
                 this.LogicalHeadboxImplementation = node.Attributes[EXTERNAL_LogicalHeadboxImplementation].Value;
