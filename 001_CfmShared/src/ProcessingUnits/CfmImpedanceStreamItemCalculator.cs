@@ -63,6 +63,7 @@ namespace CfmShared.ProcessingUnits
 				{
 					temporaryImpedanceDataStorage.Add(dataStream[i]);
 					NumberOfCfmSamples++;
+					IsEmpty = false;
 				}
 
 				++i;
