@@ -350,6 +350,7 @@ namespace CfmShared.ProcessingUnits
 
         private void SetCorrespondingEEGChannels()
         {
+            eegNamesDictionary.Clear();
             foreach (var pair in cfmNamesDictionary)
             {
                 // Stream names are derived by text replacement, e.g. "CrossCfm" becomes
@@ -360,6 +361,7 @@ namespace CfmShared.ProcessingUnits
 
         private void SetCorrespondingImpedanceChannels()
         {
+            impNamesDictionary.Clear();
             foreach (var pair in cfmNamesDictionary)
             {
                 impNamesDictionary.Add(pair.Key.Replace("Cfm", "Impedance"), pair.Value);
