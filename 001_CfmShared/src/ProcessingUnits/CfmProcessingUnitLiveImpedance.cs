@@ -103,8 +103,12 @@ namespace CfmShared.ProcessingUnits
 					{
 						tmp += imp[j];
 					}
-					// An empty buffer gives 0/0, which is NaN, and NaN then spreads into every
-					// later average for that slot.
+					// An empty buffer would give 0/0, which is NaN, so it is skipped to keep NaN
+					// out of every later average for that slot.
+					if (imp.Length == 0)
+					{
+						continue;
+					}
 					tmp /= imp.Length;
 					// This is an exponential average with weight one half, not a true mean. For
 					// example, a stored 0 and a buffer mean of 100 give 50, and the next 100 gives
