@@ -73,6 +73,7 @@ namespace CfmTests
             Assert.NotEmpty(slices);
             Assert.Equal(CfmWellKnownData.GetAlignedFrameStart(first), slices[0].TimeFrame.Start);
             Assert.All(slices, slice => Assert.True(slice["CrossCfmHistogram"].NumberOfSamples > 0));
+            Assert.All(slices, slice => Assert.False(slice["CrossCfmHistogram"].IsEmpty));
             study.CloseHeadbox();
             study.CloseStudy();
         }

@@ -108,6 +108,7 @@ namespace CfmShared.ProcessingUnits
 				{
 					temporaryCfmDataStorage.Add(dataStream[i]);
 					++NumberOfCfmSamples;
+					IsEmpty = false;
 					result += sampleInterval;
 				}
 			}
