@@ -56,7 +56,7 @@ namespace CfmShared.SharedSettings
 		}
 
 		/// <summary>
-		/// Any load or parse failure leaves the document null and the list only partly filled,
+		/// Any load or parse failure leaves the document null and the list and controls empty,
 		/// while IsModified is still reset.
 		/// </summary>
 		public void Load(ListBox listBox, ComboBox comboBox)
@@ -99,6 +99,9 @@ namespace CfmShared.SharedSettings
 				catch
 				{
 					this.userRightsRepresentation = null;
+					this.items.Clear();
+					listBox.Items.Clear();
+					comboBox.Items.Clear();
 				}
 			}
 			this.IsModified = false;
@@ -121,7 +124,7 @@ namespace CfmShared.SharedSettings
 		}
 
 		/// <summary>
-		/// Clears users from memory and the file, but the document held in memory is kept.
+		/// Clears users and the document from memory and the file.
 		/// </summary>
 		public void RevertToDefault(ListBox listBox, ComboBox combobox)
 		{
@@ -133,6 +136,7 @@ namespace CfmShared.SharedSettings
 			listBox.Items.Clear();
 			combobox.Items.Clear();
 			this.items.Clear();
+			this.userRightsRepresentation = null;
 			this.IsModified = false;
 		}
 
@@ -207,13 +211,13 @@ namespace CfmShared.SharedSettings
 		}
 
 		/// <summary>
-		/// Uses the first guest in the loaded or saved document. It throws when users were added
-		/// but the document was never loaded or saved.
+		/// Uses the first guest in the loaded or saved document. It does nothing when users were
+		/// added but the document was never loaded or saved.
 		/// </summary>
 		public void ApplyDefaultUserRights(ComboBox usersCombo)
 		{
 			// User rights
-			if (this.HasUsers)
+			if (this.HasUsers && this.userRightsRepresentation != null)
 			{
 				// Get the default user
 				// First attempt is to get the first user with Guest node
