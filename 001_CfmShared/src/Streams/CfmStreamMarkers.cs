@@ -59,7 +59,7 @@ namespace CfmShared.Streams
 			this.CreationDateTime = source.CreationDateTime;
 			foreach (CfmMarkerData markerData in source)
 			{
-				this.MarkerData = markerData;
+				this.markerDataList.Add(markerData);
 			}
 		}
 
