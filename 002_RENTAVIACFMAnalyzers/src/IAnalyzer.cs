@@ -71,6 +71,7 @@ namespace  RENTAVIA.CFM.Analyzers
          {
              if(!disposed)
              {
+                 ((IAnalyzer)this).Close();
              }
              disposed = true;
          }
@@ -227,6 +228,7 @@ namespace  RENTAVIA.CFM.Analyzers
          {
              if (!disposed)
              {
+                 ((IDetector)this).Close();
              }
              disposed = true;
          }
@@ -416,6 +418,7 @@ namespace  RENTAVIA.CFM.Analyzers
                  OUTPUT_STRUCT evi = new OUTPUT_STRUCT();
 
                  evi.type = (uint)detect.type;
+                 evi.subt = (uint)detect.subt;
                  evi.begin = detect.begin;
                  evi.end = detect.end;
                  evi.chan_length = (uint)detect.chan.Length;
