@@ -68,6 +68,14 @@ namespace CfmTests
         }
 
         [Fact]
+        public void ASecondServerOnATakenPortRunsOnWithoutTheLocation()
+        {
+            using (var second = new ServerFixture(server.Port, false, "", ECfmLocationType.LocalHardDrive))
+                Assert.Throws<ArgumentOutOfRangeException>(() => second.Location);
+            Assert.True(location.GetFreeSpaceBytes() > 0);
+        }
+
+        [Fact]
         public void StudiesOfANetworkShareAreListedWhenItsFolderAppears()
         {
             using (ServerFixture share = new ServerFixture(server.Port + 50, false, "", ECfmLocationType.NetworkShare))

@@ -236,8 +236,17 @@ namespace CfmServer
                     {
                         lock (this.hostedLocations)
                         {
-                            this.hostedLocations.Add(hostingSet);
-                            hostingSet.Host.Open();
+                            try
+                            {
+                                hostingSet.Host.Open();
+                                this.hostedLocations.Add(hostingSet);
+                            }
+                            catch (Exception ex)
+                            {
+                                log.Error("Failed to open host for location <<{0}>>. <<{1}>>", locationConfigElement.Name, ex.Message);
+                                hostingSet.Location.OnBeforeHostingStopped();
+                                hostingSet.Host.Abort();
+                            }
                         }
                     }
                 }
