@@ -237,10 +237,10 @@ namespace CfmServer.Storage
                                                                        out ulong diskTotalNumberOfBytesOnDisk, out ulong diskTotalNumberOfFreeBytesOnDisk);
             if ( success )
             {
-                // This stores the disk's total free bytes, not its total size, while the available
+                // This stores the disk's total size, while the available
                 // value is the part free to the current user. The ulong to long cast would go
                 // negative only above about 9.2e18 bytes.
-                locationInfo.TotalLocationSpaceBytes = ( long ) diskTotalNumberOfFreeBytesOnDisk;
+                locationInfo.TotalLocationSpaceBytes = ( long ) diskTotalNumberOfBytesOnDisk;
                 locationInfo.TotalLocationAvailableSpaceBytes = ( long ) freeBytesAvailableToUser;
             }
 
@@ -286,7 +286,7 @@ namespace CfmServer.Storage
                                                                        out ulong diskTotalNumberOfBytesOnDisk, out ulong diskTotalNumberOfFreeBytesOnDisk);
             if ( success )
             {
-                locationInfo.TotalLocationSpaceBytes = ( long ) diskTotalNumberOfFreeBytesOnDisk;
+                locationInfo.TotalLocationSpaceBytes = ( long ) diskTotalNumberOfBytesOnDisk;
                 locationInfo.TotalLocationAvailableSpaceBytes = ( long ) freeBytesAvailableToUser;
             }
 
