@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
@@ -42,6 +43,8 @@ namespace CfmServer.Storage
         /// Reader callbacks are keyed by session id, so there is at most one callback per session.
         /// </summary>
         private readonly Dictionary<string, ReaderCallbackStore> readerClientCallbacks = new Dictionary<string, ReaderCallbackStore>();
+
+        private readonly ConcurrentQueue<string> failedAsyncCallbacks = new ConcurrentQueue<string>();
 
         private Dictionary<string, CfmStreamWriter> streamWriters = new Dictionary<string, CfmStreamWriter>();
 
@@ -236,13 +239,10 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                // The reader may already have been removed by another failed call or by
-                // unregistering. This check avoids logging and removing it twice.
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnNumberOfExternalConnectionsChanged  terminated - removing. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                // The reader is queued here and removed on the notifying thread by
+                // CleanupFailedProxies, which skips readers that are already gone.
+                log.Error("Async call OnNumberOfExternalConnectionsChanged  terminated - removing. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -276,16 +276,19 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnStudyInfoChange  terminated - removing. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnStudyInfoChange  terminated - removing. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
         private void CleanupFailedProxies(List<string> failedCalls)
         {
+            string failedAsyncCall;
+            while (failedAsyncCallbacks.TryDequeue(out failedAsyncCall))
+            {
+                failedCalls.Add(failedAsyncCall);
+            }
+
             foreach (string failedCall in failedCalls)
             {
                 // The key may already be gone if an async completion removed it first.
@@ -352,11 +355,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnDataFrameWritten  terminated - removing. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnDataFrameWritten  terminated - removing. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -415,11 +415,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnSamplingDataStarted terminated. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnSamplingDataStarted terminated. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -480,11 +477,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnBuffersCommitedAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnBuffersCommitedAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -533,11 +527,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnSamplingStopped terminated. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnSamplingStopped terminated. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -623,11 +614,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnAlertChangedAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnAlertChangedAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -746,11 +734,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnDiscreteStreamElementCreated  terminated - removing. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnDiscreteStreamElementCreated  terminated - removing. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -840,11 +825,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnDiscreteStreamElementChangedAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnDiscreteStreamElementChangedAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -926,11 +908,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnDiscreteStreamElementDeletedAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnDiscreteStreamElementDeletedAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -1011,11 +990,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnSamplingStoppedUnexpectedly terminated. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnSamplingStoppedUnexpectedly terminated. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -1127,11 +1103,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnFirmwareUploadEventAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnFirmwareUploadEventAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
 
@@ -1169,11 +1142,8 @@ namespace CfmServer.Storage
             }
             catch (Exception ex)
             {
-                if (readerClientCallbacks.ContainsKey(asyncState.Key))
-                {
-                    log.Error("Async call OnFirmwareHeadboxCheckAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
-                    readerClientCallbacks.Remove(asyncState.Key);
-                }
+                log.Error("Async call OnFirmwareHeadboxCheckAsyncCallback  terminated - removing. <<{0}>>", ex.Message);
+                failedAsyncCallbacks.Enqueue(asyncState.Key);
             }
         }
     }
