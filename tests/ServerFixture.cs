@@ -98,7 +98,7 @@ namespace CfmTests
                     return false;
                 }
             });
-            // StopHosting before the USB monitor's form exists leaves WaitForStop waiting for ever.
+            // The USB monitor's window too, so that no two servers create their forms at once.
             WaitUntil(() =>
             {
                 object usbMonitor = Field(manager, "usbDriveMonitor");

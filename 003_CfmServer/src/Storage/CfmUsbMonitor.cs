@@ -29,6 +29,7 @@ namespace CfmServer.Storage
     /// </summary>
     public void StartWatching()
     {
+      monitorReady.Reset();
       watcherThread = new Thread(WatcherThreadEntry);
       watcherThread.Priority = ThreadPriority.Lowest;
       watcherThread.Start();
@@ -40,7 +41,9 @@ namespace CfmServer.Storage
     /// </summary>
     public void StopWatching()
     {
-      // Before the watcher thread has created the monitor, this is null and the call does nothing.
+      // Waits until the watcher thread has created the monitor and its handle.
+      if (watcherThread != null)
+        monitorReady.WaitOne();
       if (usbDriveMonitor != null)
       {
         try
@@ -79,6 +82,9 @@ namespace CfmServer.Storage
 
       usbDriveMonitor = new UsbDriveMonitor();
       usbDriveMonitor.UsbDeviceListChanged += usbDriveMonitor_UsbDeviceListChanged;
+      usbDriveMonitor.HandleCreated += (sender, e) => monitorReady.Set();
+      if (usbDriveMonitor.IsHandleCreated)
+        monitorReady.Set();
 
       // Blocks until the monitor form closes.
       Application.Run(usbDriveMonitor);
@@ -100,6 +106,7 @@ namespace CfmServer.Storage
 
     private Thread watcherThread;
     private UsbDriveMonitor usbDriveMonitor;
+    private readonly ManualResetEvent monitorReady = new ManualResetEvent(false);
     private static readonly Logger log = LogManager.GetCurrentClassLogger();
   }
 }
