@@ -460,6 +460,7 @@ namespace SyreRex.CommonControls
 
             ThumbBackColor = Color.FromName(thumbBackColorName);
             ThumbBackPressedColor = Color.FromName(thumbBackPressedColorName);
+            ThumbBackColorHighlight = Color.FromName(thumbBackColorHighlightName);
             ThumbBorderColor = Color.FromName(thumbBorderColorName);
             ThumbBorderPressedColor = Color.FromName(thumbBorderPressedColorName);
             ThumbGripColor = Color.FromName(thumbGripColorName);
