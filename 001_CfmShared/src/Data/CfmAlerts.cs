@@ -245,11 +245,11 @@ namespace CfmShared.Data
             public ECfmAlertLevel alertLevel;           // alert level detected
             public CfmStreamCompoundBPC detectorEvent;  // detector event details
 
-            public CfmBpcChannelAlerts(ECfmAlertLevel l, bool t, CfmStreamCompoundBPC e)
+            public CfmBpcChannelAlerts(ECfmAlertLevel alertLevel, bool transitionDetected, CfmStreamCompoundBPC detectorEvent)
             {
-                this.alertLevel = l;
-                this.detectorEvent = e;
-                this.transitionDetected = t;
+                this.alertLevel = alertLevel;
+                this.detectorEvent = detectorEvent;
+                this.transitionDetected = transitionDetected;
             }
         }
         private Dictionary<String, CfmBpcChannelAlerts> BpcChannelAlerts = new Dictionary<String, CfmBpcChannelAlerts>();
@@ -315,9 +315,9 @@ namespace CfmShared.Data
             if(evt != null)
             {
                 // The property is copied to a local because a property cannot be passed by ref.
-                ECfmAlertLevel a = AlertLevel;
-                isOperationSetupChanged = ProcessBpcTransition(evt, ref a);
-                AlertLevel = a;
+                ECfmAlertLevel alertLevel = AlertLevel;
+                isOperationSetupChanged = ProcessBpcTransition(evt, ref alertLevel);
+                AlertLevel = alertLevel;
             }
 
             return isOperationSetupChanged;
@@ -333,9 +333,9 @@ namespace CfmShared.Data
         private bool ProcessBpcTransition(CfmStreamCompoundBPC detectorEvent, ref ECfmAlertLevel alertLevel)
         {
             bool transitionDetected = false;
-            // l stays Unknown unless a transition sets it, so a channel stored without a
+            // newAlertLevel stays Unknown unless a transition sets it, so a channel stored without a
             // transition carries level Unknown.
-            ECfmAlertLevel l = ECfmAlertLevel.Unknown;
+            ECfmAlertLevel newAlertLevel = ECfmAlertLevel.Unknown;
 
 
             /**
@@ -359,7 +359,7 @@ namespace CfmShared.Data
                         // instead of raising Caution.
                         if (detectorEvent.DetectorData.EventType == ECfmScoringEventType.Automatic_Unscorable)
                         {
-                            l = ECfmAlertLevel.Information;
+                            newAlertLevel = ECfmAlertLevel.Information;
                             AlertDetailDescription = ECfmScoringEventType.None.ToString();
                         }
                         else
@@ -374,7 +374,7 @@ namespace CfmShared.Data
                             }
 
 
-                            l = ECfmAlertLevel.Caution;
+                            newAlertLevel = ECfmAlertLevel.Caution;
                             AlertDetailDescription = detectorEvent.DetectorData.EventType.ToString();
                         }
                         SharedSettings.CommonUserSettings.LastBpcTransitionDetected = AlertDetailDescription;
@@ -382,7 +382,7 @@ namespace CfmShared.Data
 
                     // The stored event is replaced on every frame, so the next comparison is
                     // always against the most recent type for this channel.
-                    BpcChannelAlerts[ch] = new CfmBpcChannelAlerts(l, transitionDetected, detectorEvent);
+                    BpcChannelAlerts[ch] = new CfmBpcChannelAlerts(newAlertLevel, transitionDetected, detectorEvent);
 
                 }
                 // New channel found in event.
@@ -404,7 +404,7 @@ namespace CfmShared.Data
 
                     // A first sighting of a channel is never a transition, even if its type
                     // differs from other channels.
-                    BpcChannelAlerts.Add(ch, new CfmBpcChannelAlerts(l, false, detectorEvent));
+                    BpcChannelAlerts.Add(ch, new CfmBpcChannelAlerts(newAlertLevel, false, detectorEvent));
                 }
             }// foreach
 
@@ -419,7 +419,7 @@ namespace CfmShared.Data
                 if (item.Value.transitionDetected)
                 {
                     transitionDetected = true;
-                    l = item.Value.alertLevel;
+                    newAlertLevel = item.Value.alertLevel;
                 }
             }
 
@@ -427,8 +427,8 @@ namespace CfmShared.Data
             {
                 // A transition that leaves the alert level where it already was is not reported to
                 // the caller, so repeated Caution transitions do not trigger a new notification.
-                if (alertLevel == l) transitionDetected = false;
-                alertLevel = l;
+                if (alertLevel == newAlertLevel) transitionDetected = false;
+                alertLevel = newAlertLevel;
             }
             else
             {
@@ -526,18 +526,18 @@ namespace CfmShared.Data
 
             if (evt != null)
             {
-                ECfmAlertLevel a = AlertLevel;
+                ECfmAlertLevel alertLevel = AlertLevel;
                 // Any trigger value other than StartOrHartbeat is treated as a seizure end.
                 if (evt.CurrentTrigger == CfmStreamDetectorNSZ.EventTrigger.StartOrHartbeat)
                 {
-                    isOperationSettingChanged = ProcessStartOfSeizure(evt, ref a);
+                    isOperationSettingChanged = ProcessStartOfSeizure(evt, ref alertLevel);
                 }
                 else
                 {
-                    isOperationSettingChanged = ProcessEndOfSeizure(evt, ref a);
+                    isOperationSettingChanged = ProcessEndOfSeizure(evt, ref alertLevel);
                 }
 
-                AlertLevel = a;
+                AlertLevel = alertLevel;
             }
 
             return isOperationSettingChanged;
@@ -728,14 +728,14 @@ namespace CfmShared.Data
         public override bool ProcessDataFrame(CfmDataFrame frame)
         {
             bool contentChanged = false;
-            CfmStreamLivePen s = (CfmStreamLivePen)frame["LivePen"];
+            CfmStreamLivePen livePenStream = (CfmStreamLivePen)frame["LivePen"];
 
 
-           if (s!= null)
+           if (livePenStream!= null)
            {
                 double impedance = 0.0;
                 bool impedanceFound = false;
-                foreach(CfmLivePenData data in s)
+                foreach(CfmLivePenData data in livePenStream)
                 {
                     if (data.StreamId == "CfmProcessingUnitImpedance")
                     {
@@ -754,64 +754,64 @@ namespace CfmShared.Data
                 if (impedanceFound)
                 {
                     // Get new Alert Level
-                    ECfmAlertLevel l;
+                    ECfmAlertLevel newLevel;
                     // Ranges are below caution: Information; from caution up to, but not
                     // including, warning: Caution; at or above warning: Warning. For example, with
                     // thresholds 5 and 10, an impedance of 10 gives Warning.
                     if (impedance < this.impedanceCautionTreshold)
                     {
-                        l = ECfmAlertLevel.Information;
+                        newLevel = ECfmAlertLevel.Information;
                         // NaN tells GetDescription to return an empty string, since no threshold
                         // was crossed.
                         AlertTresholdValue = double.NaN;
                     }
                     else if (impedance >= impedanceCautionTreshold && impedance < impedanceWarningThreshold)
                     {
-                        l = ECfmAlertLevel.Caution;
+                        newLevel = ECfmAlertLevel.Caution;
                         AlertTresholdValue = impedanceCautionTreshold;
                     }
                     else
                     {
-                        l = ECfmAlertLevel.Warning;
+                        newLevel = ECfmAlertLevel.Warning;
                         AlertTresholdValue = impedanceWarningThreshold;
                     }
 
 
-                    DateTime ftime = frame.FrameTime;
+                    DateTime frameTime = frame.FrameTime;
                     bool fixAlertState = false;
                     // Time going backwards, or a hysteresis of zero, allows the change to apply at
                     // once instead of waiting.
-                    if (lastFrameTime > ftime || this.impedanceAlertHysteresisInSeconds == 0)
+                    if (lastFrameTime > frameTime || this.impedanceAlertHysteresisInSeconds == 0)
                     {
-                        lastFrameTime = ftime;
+                        lastFrameTime = frameTime;
                         fixAlertState = true;
                     }
 
                     // Update internal data: once for upgrading, and additionally
                     // in case of downgrading after some condition is met.
-                    if (l < AlertLevel)
+                    if (newLevel < AlertLevel)
                     {
                         contentChanged = true;
-                        AlertLevel = l;
-                        lastFrameTime = ftime;
+                        AlertLevel = newLevel;
+                        lastFrameTime = frameTime;
                     }
-                    else if (l > AlertLevel)
+                    else if (newLevel > AlertLevel)
                     {
                         // lastFrameTime is refreshed on every frame that has impedance and keeps
                         // the same level, so this span is measured from the last frame at the
                         // earlier level.
-                        TimeSpan timeSpan = (ftime - lastFrameTime);
+                        TimeSpan timeSpan = (frameTime - lastFrameTime);
                         if (timeSpan.TotalSeconds > this.impedanceAlertHysteresisInSeconds  || fixAlertState)
                         {
                             contentChanged = true;
-                            AlertLevel = l;
-                            lastFrameTime = ftime;
+                            AlertLevel = newLevel;
+                            lastFrameTime = frameTime;
                         }
                     }
                     else
                     {
                         // Since new level is the same, simply refresh timing info. 
-                        lastFrameTime = ftime;
+                        lastFrameTime = frameTime;
                     }
                 }
             }

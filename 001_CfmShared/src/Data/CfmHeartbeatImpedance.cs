@@ -276,11 +276,11 @@ namespace CfmShared.Data
         /// Detector events always come from the bedside with an empty comment; only the channels,
         /// type and payload vary.
         /// </summary>
-        public CfmDetectorBPCData(String[] channels, ECfmScoringEventType evttype, String data, RENTAVIA.CFM.Analyzers.EVENT_TYPE type)
-            : base(channels, ECfmEventSource.Bedside, evttype, string.Empty)
+        public CfmDetectorBPCData(String[] channels, ECfmScoringEventType eventType, String data, RENTAVIA.CFM.Analyzers.EVENT_TYPE internalType)
+            : base(channels, ECfmEventSource.Bedside, eventType, string.Empty)
         {
             Data = data;
-            InternalType = type;
+            InternalType = internalType;
         }
     }
 

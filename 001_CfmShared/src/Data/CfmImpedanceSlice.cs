@@ -50,19 +50,19 @@ namespace CfmShared.Data
         /// <summary>
         /// Gets the stream item with the specified view id.
         /// </summary>
-        /// <param name="viewId">View id to lookup.</param>
+        /// <param name="streamId">View id to lookup.</param>
         /// <returns>Impedance data item; null if not found.</returns>
-        public CfmImpedanceStreamItem this[string viewId]
+        public CfmImpedanceStreamItem this[string streamId]
         {
             // Returns null when the id is absent.
             get 
             {
                 CfmImpedanceStreamItem item;
-                cfmData.TryGetValue(viewId, out item);
+                cfmData.TryGetValue(streamId, out item);
                 return item;
             }
             // Adds or replaces; unlike the constructor, a duplicate id does not throw.
-            set { cfmData[viewId] = value; }
+            set { cfmData[streamId] = value; }
         }
 
         public CfmImpedanceSlice(bool isFirstSlice, CfmTimeInterval timeFrame, CfmImpedanceStreamItem[] streamItems, 

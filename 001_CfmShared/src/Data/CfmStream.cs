@@ -193,12 +193,12 @@ namespace CfmShared.Data
 						if (settingsStringPieces.Length == 2)
 						{
 							ECfmDataCompressionAlgorithm settingsPreferedCompressionAlgorithm = (ECfmDataCompressionAlgorithm)byte.Parse(settingsStringPieces[0].Trim());
-							double settingsPreferedCompressionRatio = double.Parse(settingsStringPieces[1].Trim(), CultureInfo.InvariantCulture);
+							double settingsLowCompressionThreshold = double.Parse(settingsStringPieces[1].Trim(), CultureInfo.InvariantCulture);
 
 							parameters = new CompressionParameters(
 								string.Empty,
 								settingsPreferedCompressionAlgorithm,
-								settingsPreferedCompressionRatio);
+								settingsLowCompressionThreshold);
 						}
 					}
 					catch
@@ -228,14 +228,14 @@ namespace CfmShared.Data
 					if (compressionAlgorithm == ECfmDataCompressionAlgorithm.NoCompression)
 					{
 						byte[] compressedBytes = CompressFileContent(dataBytes, compressionParameters.preferedAlgorithm);
-						double compressionRation = ((double)compressedBytes.Length) / ((double)dataBytes.Length);
+						double compressionRatio = ((double)compressedBytes.Length) / ((double)dataBytes.Length);
 
-						if (compressionRation > compressionParameters.lowCompressionTreshold)
+						if (compressionRatio > compressionParameters.lowCompressionTreshold)
 						{
 							log.Trace("Stream {0}. Failed to compress. Desired compression ratio {1}, actual compression ratio {2}", 
 								compressionParameters.filePath, 
 								compressionParameters.lowCompressionTreshold,
-								compressionRation);
+								compressionRatio);
 
 							try
 							{
@@ -253,7 +253,7 @@ namespace CfmShared.Data
 							log.Trace("Stream {0}. Compressed. Desired compression ratio {1}, actual compression ratio {2}",
 								compressionParameters.filePath,
 								compressionParameters.lowCompressionTreshold,
-								compressionRation);
+								compressionRatio);
 						}
 					}
 				}
@@ -759,18 +759,18 @@ namespace CfmShared.Data
 				dataItem = this.sourceMin;
 			}
 
-			double longDataItem = dataItem * this.conversionMultiplier + this.conversionOffset;
+			double scaledDataItem = dataItem * this.conversionMultiplier + this.conversionOffset;
 
 			switch (this.storeTypeSize)
 			{
 				case ECfmIntegerTypeSize.TwoBytes:
-					binaryWriter.Write((Int16)longDataItem);
+					binaryWriter.Write((Int16)scaledDataItem);
 					break;
 				case ECfmIntegerTypeSize.FourBytes:
-					binaryWriter.Write((Int32)longDataItem);
+					binaryWriter.Write((Int32)scaledDataItem);
 					break;
 				case ECfmIntegerTypeSize.EightBytes:
-					binaryWriter.Write(longDataItem >= Int64.MaxValue ? Int64.MaxValue : (Int64)longDataItem);
+					binaryWriter.Write(scaledDataItem >= Int64.MaxValue ? Int64.MaxValue : (Int64)scaledDataItem);
 					break;
 				default:
 					throw new ApplicationException("Invalid type member encountered in CfmStreamDouble.WriteDataItem.");

@@ -48,20 +48,20 @@ namespace CfmShared.Data
         }
 
 
-        public CfmTimelineStreamItem this[string viewId]
+        public CfmTimelineStreamItem this[string streamId]
         {
             get
             {
                 CfmTimelineStreamItem result = null;
                 // An unknown id returns null instead of throwing.
-                cfmData.TryGetValue(viewId, out result);
+                cfmData.TryGetValue(streamId, out result);
                 return result;
             }
             set
             {
-                // The setter adds the item or replaces an existing one. The key is viewId and is
+                // The setter adds the item or replaces an existing one. The key is streamId and is
                 // not checked against value.StreamId.
-                cfmData[viewId] = value;
+                cfmData[streamId] = value;
             }
         }
     }

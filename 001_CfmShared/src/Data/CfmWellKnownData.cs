@@ -72,10 +72,10 @@ namespace CfmShared.Data
         /// </summary>
         public static DateTime GetIBIAlignedWindowStart(DateTime cfmStart)
         {
-            TimeSpan frameInterval = new TimeSpan(0, 0, IBI_SLICE_LENGTH_SEC);
+            TimeSpan ibiWindowInterval = new TimeSpan(0, 0, IBI_SLICE_LENGTH_SEC);
             var seconds = cfmStart.Second / CFM_SLICE_LENGTH_SEC * CFM_SLICE_LENGTH_SEC;
             var frameStart = new DateTime(cfmStart.Year, cfmStart.Month, cfmStart.Day, cfmStart.Hour, cfmStart.Minute, seconds);
-            return frameStart.Subtract(frameInterval);
+            return frameStart.Subtract(ibiWindowInterval);
         }
         /// <summary>
         /// Data path layouts, one with a single cross channel and one with left, cross and right
