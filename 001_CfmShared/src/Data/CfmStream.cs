@@ -456,7 +456,6 @@ namespace CfmShared.Data
 			{
 				// We explicitly call garbage collector on this process
 				// to help improve memory performance for very large data buffers.
-				int generation = GC.GetGeneration(headerBytes);
 				headerBytes = null;
 				GC.Collect();
 			}
