@@ -210,8 +210,7 @@ namespace CfmShared.Data
         /// </summary>
         public CfmAlertItemArchivist Copy()
         {
-            CfmAlertItemArchivist parameters = new CfmAlertItemArchivist(this.AlertLevel, this.Reason, this.AlertInfo);
-            return parameters;
+            return new CfmAlertItemArchivist(this.AlertLevel, this.Reason, this.AlertInfo);
         }
 
         public override bool OnSamplingStarted(byte savedConfigurationId, string configurationXml)
@@ -500,11 +499,7 @@ namespace CfmShared.Data
 
         public override string GetDescription()
         {
-            string description = string.Empty;
-            
-            description = CfmShared.Properties.Resources.AlertNewbornSeizureDescription;
-            
-            return description;
+            return CfmShared.Properties.Resources.AlertNewbornSeizureDescription;
         }
         
         public override string GetDetailDescription()

@@ -545,9 +545,7 @@ namespace CfmShared.Data
             }
 
             DateTime localDate = CreationDateTimeUtc.ToLocalTime();
-            string formattedDate = $"{localDate.ToString(dateFormat)}{dateTimeSeperator}{localDate.ToString(timeFormat)}";
-
-            return formattedDate;
+            return $"{localDate.ToString(dateFormat)}{dateTimeSeperator}{localDate.ToString(timeFormat)}";
         }
 
         /// <summary>

@@ -27,8 +27,7 @@ namespace CfmShared.Data
             // gives 37 / 15 * 15 = 30, so the frame starts at 10:05:30. Milliseconds and the
             // DateTime kind are dropped because the result is rebuilt field by field.
             var seconds = cfmStart.Second / CFM_SLICE_LENGTH_SEC * CFM_SLICE_LENGTH_SEC;
-            var result = new CfmTimeInterval(new DateTime(cfmStart.Year, cfmStart.Month, cfmStart.Day, cfmStart.Hour, cfmStart.Minute, seconds), new TimeSpan(0, 0, CFM_SLICE_LENGTH_SEC));
-            return result;
+            return new CfmTimeInterval(new DateTime(cfmStart.Year, cfmStart.Month, cfmStart.Day, cfmStart.Hour, cfmStart.Minute, seconds), new TimeSpan(0, 0, CFM_SLICE_LENGTH_SEC));
         }
 
         /// <summary>
@@ -38,8 +37,7 @@ namespace CfmShared.Data
         public static DateTime GetAlignedFrameStart(DateTime cfmStart)
         {
             var seconds = cfmStart.Second / CFM_SLICE_LENGTH_SEC * CFM_SLICE_LENGTH_SEC;
-            var result = new DateTime(cfmStart.Year, cfmStart.Month, cfmStart.Day, cfmStart.Hour, cfmStart.Minute, seconds);
-            return result;
+            return new DateTime(cfmStart.Year, cfmStart.Month, cfmStart.Day, cfmStart.Hour, cfmStart.Minute, seconds);
         }
 
         /// <summary>
