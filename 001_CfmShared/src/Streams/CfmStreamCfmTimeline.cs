@@ -67,7 +67,7 @@ namespace CfmShared.Streams
 
                 Int64 ticksSpan = binaryReader.ReadInt64();
                 TimeSpan timeSpan = new TimeSpan(ticksSpan);
-                CfmTimeInterval timeIterval = new CfmTimeInterval(timeStart, timeSpan);
+                CfmTimeInterval timeInterval = new CfmTimeInterval(timeStart, timeSpan);
 
                 UInt16 grayScaleMin = binaryReader.ReadUInt16();
                 UInt16 histSize = binaryReader.ReadUInt16();
@@ -85,7 +85,7 @@ namespace CfmShared.Streams
                     streamItems[i] = streamItem;
                 }
 
-                dataItem = new CfmTimelineSlice(isFirstSlice, timeIterval, streamItems, grayScaleMin, histSize, montageId);
+                dataItem = new CfmTimelineSlice(isFirstSlice, timeInterval, streamItems, grayScaleMin, histSize, montageId);
 
                 result = true;
             }

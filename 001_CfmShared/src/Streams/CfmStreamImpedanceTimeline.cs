@@ -59,8 +59,8 @@ namespace CfmShared.Streams
 				var sliceStart = new DateTime(localDateTimeTicks);
 
 				var timeSpanTicks = binaryReader.ReadInt64();
-				var scoringTimeSpan = new TimeSpan(timeSpanTicks);
-				var scoringTimeInterval = new CfmTimeInterval(sliceStart, scoringTimeSpan);
+				var slicePeriod = new TimeSpan(timeSpanTicks);
+				var timeFrame = new CfmTimeInterval(sliceStart, slicePeriod);
 
 				ushort greyscaleMin = binaryReader.ReadUInt16();
 				ushort histogramSize = binaryReader.ReadUInt16();
@@ -72,7 +72,7 @@ namespace CfmShared.Streams
 					streamItemArray[i] = this.ReadChannelFromStream(binaryReader);
 				}
 
-				dataItem = new CfmImpedanceSlice(isFirstSlice, scoringTimeInterval, streamItemArray, greyscaleMin, histogramSize);
+				dataItem = new CfmImpedanceSlice(isFirstSlice, timeFrame, streamItemArray, greyscaleMin, histogramSize);
 				isSuccess = true;
 			}
 			catch
@@ -89,13 +89,13 @@ namespace CfmShared.Streams
 			var localDateTimeTicks = binaryReader.ReadInt64();
 			var sliceStart = new DateTime(localDateTimeTicks);
 			var timeSpanTicks = binaryReader.ReadInt64();
-			var scoringPeriod = new TimeSpan(timeSpanTicks);
-			var scoringTimeInterval = new CfmTimeInterval(sliceStart, scoringPeriod);
+			var itemPeriod = new TimeSpan(timeSpanTicks);
+			var timeFrame = new CfmTimeInterval(sliceStart, itemPeriod);
 			bool isEmpty = binaryReader.ReadBoolean();
 			int numberOfSamples = binaryReader.ReadInt32();
 			int grayscaleDataLength = binaryReader.ReadInt32();
 			byte[] grayscaleData = binaryReader.ReadBytes(grayscaleDataLength);
-			streamItem = new CfmImpedanceStreamItem(streamId, scoringTimeInterval, isEmpty, numberOfSamples, grayscaleData);
+			streamItem = new CfmImpedanceStreamItem(streamId, timeFrame, isEmpty, numberOfSamples, grayscaleData);
 			return streamItem;
 		}
 	}

@@ -128,8 +128,8 @@ namespace CfmShared.Streams
 		{
 			get
 			{
-				DateTime? cdt = this.MarkerData.CreationDateTime;
-				return cdt.HasValue ? this.MarkerData.CreationDateTime.Value : this.CreationDateTime;
+				DateTime? markerCreationDateTime = this.MarkerData.CreationDateTime;
+				return markerCreationDateTime.HasValue ? this.MarkerData.CreationDateTime.Value : this.CreationDateTime;
 			}
 		}
 
