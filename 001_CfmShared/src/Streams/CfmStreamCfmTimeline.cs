@@ -99,8 +99,6 @@ namespace CfmShared.Streams
 
         private CfmTimelineStreamItem ReadChannelFromStream(BinaryReader binaryReader)
         {
-            CfmTimelineStreamItem result = null;
-
             String streamId = binaryReader.ReadString();
 
             Int64 ticks = binaryReader.ReadInt64();
@@ -115,9 +113,7 @@ namespace CfmShared.Streams
             Int32 bufferSize = binaryReader.ReadInt32();
             Byte[] data = binaryReader.ReadBytes(bufferSize);
 
-            result = new CfmTimelineStreamItem(streamId, timeFrame, isEmpty, numberOfSamples, data);
-
-            return result;
+            return new CfmTimelineStreamItem(streamId, timeFrame, isEmpty, numberOfSamples, data);
         }
 
     }

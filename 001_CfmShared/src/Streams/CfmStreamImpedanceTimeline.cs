@@ -84,7 +84,6 @@ namespace CfmShared.Streams
 
 		private CfmImpedanceStreamItem ReadChannelFromStream(BinaryReader binaryReader)
 		{
-			CfmImpedanceStreamItem streamItem = null;
 			string streamId = binaryReader.ReadString(); // NameInRawFile
 			var localDateTimeTicks = binaryReader.ReadInt64();
 			var sliceStart = new DateTime(localDateTimeTicks);
@@ -95,8 +94,7 @@ namespace CfmShared.Streams
 			int numberOfSamples = binaryReader.ReadInt32();
 			int grayscaleDataLength = binaryReader.ReadInt32();
 			byte[] grayscaleData = binaryReader.ReadBytes(grayscaleDataLength);
-			streamItem = new CfmImpedanceStreamItem(streamId, timeFrame, isEmpty, numberOfSamples, grayscaleData);
-			return streamItem;
+			return new CfmImpedanceStreamItem(streamId, timeFrame, isEmpty, numberOfSamples, grayscaleData);
 		}
 	}
 }
