@@ -111,7 +111,7 @@ namespace CfmShared.Helpers {
 			}
 		}
 
-		private void KillerTimerCallback( object self )
+		private void KillerTimerCallback( object state )
 		{
 			log.Debug( "++++++++++++++++++++++++++++++++++++++++++++++++++++++++++Killer entries+++++++++++++++++++++++++++++++++++++++" );
 

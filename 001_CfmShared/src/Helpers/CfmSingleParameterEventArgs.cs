@@ -11,10 +11,10 @@ namespace CfmShared.Helpers
         public readonly T Parameter;
         public readonly string ParameterName;
 
-        public CfmSingleParameterEventArgs(T p, string pName)
+        public CfmSingleParameterEventArgs(T parameter, string parameterName)
         {
-            Parameter = p;
-            ParameterName = pName;
+            Parameter = parameter;
+            ParameterName = parameterName;
         }
 
         public static void Fire( EventHandler<CfmSingleParameterEventArgs<T>> toFire, object sender, T e, string parameterName)

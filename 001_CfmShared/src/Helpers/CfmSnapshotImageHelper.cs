@@ -16,14 +16,14 @@ namespace CfmShared.Helpers {
 
 			// Step 1.2: The PropertyItems list is empty?!
 			Bitmap fakeMetadata = CfmShared.Properties.Resources.fake_metadata;
-			PropertyItem[] fakes = fakeMetadata.PropertyItems;
-			if(fakes.Length == 0) {
+			PropertyItem[] templateItems = fakeMetadata.PropertyItems;
+			if(templateItems.Length == 0) {
 				Trace.Assert(false);
 				return;
 			}
 
 			// Step 1.1: Setup metadata contents.
-			PropertyItem itemToFool = fakes[0];
+			PropertyItem templateItem = templateItems[0];
 			string valueArtist = "CFM 3.0";
 			string valueCopyright = "Sample Devices - a division of Zalrorio";
 			string valueSubject = "CFM 3.0";
@@ -32,14 +32,14 @@ namespace CfmShared.Helpers {
 			string valueDateTaken = string.Format("{0} {1}", dt.ToShortDateString(), dt.ToLongTimeString());
 
 			// Step 2: Associate the metadata with the PNG image.
-			CfmImageHelper metaToLegit = new CfmImageHelper(itemToFool);
-			metaToLegit.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.Artist, valueArtist);
-			metaToLegit.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.Copyright, valueCopyright);
-			metaToLegit.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.ExifDTOriginal, valueDateTaken);
-			metaToLegit.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPComment, snapshotDescription);
-			metaToLegit.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPAuthor, valueArtist);
-			metaToLegit.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPKeywords, valueKeywords);
-			metaToLegit.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPSubject, valueSubject);
+			CfmImageHelper imageHelper = new CfmImageHelper(templateItem);
+			imageHelper.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.Artist, valueArtist);
+			imageHelper.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.Copyright, valueCopyright);
+			imageHelper.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.ExifDTOriginal, valueDateTaken);
+			imageHelper.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPComment, snapshotDescription);
+			imageHelper.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPAuthor, valueArtist);
+			imageHelper.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPKeywords, valueKeywords);
+			imageHelper.SetMetadataUnicode(snapshotImage, CfmImageHelper.PropertyTag.XPSubject, valueSubject);
 		}
 	}
 }

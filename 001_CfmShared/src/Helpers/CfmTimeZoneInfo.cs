@@ -254,8 +254,8 @@ namespace CfmShared.Helpers
                 }
 
                 // get system level time privelege
-                WinApi.LUID seSystemOperator;
-                if (!WinApi.LookupPrivilegeValue(null, WinApi.SE_SYSTEMTIME_NAME, out seSystemOperator))
+                WinApi.LUID seSystemTime;
+                if (!WinApi.LookupPrivilegeValue(null, WinApi.SE_SYSTEMTIME_NAME, out seSystemTime))
                 {
                     uint err = WinApi.GetLastError();
                     log.Error("SetComputerDateTime, failed to call LookupPrivilegeValue, lastError = {0}", err);
@@ -263,7 +263,7 @@ namespace CfmShared.Helpers
                 }
 
                 // grant the process a SE_SYSTEMTIME_NAME privilege
-                WinApi.LUID_AND_ATTRIBUTES privileges = new WinApi.LUID_AND_ATTRIBUTES(seSystemOperator, WinApi.SE_PRIVILEGE_ENABLED);
+                WinApi.LUID_AND_ATTRIBUTES privileges = new WinApi.LUID_AND_ATTRIBUTES(seSystemTime, WinApi.SE_PRIVILEGE_ENABLED);
                 WinApi.TOKEN_PRIVILEGES tokenPrivileges = new WinApi.TOKEN_PRIVILEGES(privileges);
                 if (!WinApi.AdjustTokenPrivileges(hToken, 0, ref tokenPrivileges, 0, IntPtr.Zero, IntPtr.Zero))
                 {
