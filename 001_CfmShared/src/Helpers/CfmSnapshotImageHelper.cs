@@ -12,9 +12,9 @@ namespace CfmShared.Helpers {
 
 		public static void SetSnapshotMetadata(Image snapshotImage, string snapshotDescription)
 		{
-			// Step 1: Fake metadata.
+			// Fake metadata.
 
-			// Step 1.2: The PropertyItems list is empty?!
+			// The PropertyItems list is empty?!
 			Bitmap fakeMetadata = CfmShared.Properties.Resources.fake_metadata;
 			PropertyItem[] templateItems = fakeMetadata.PropertyItems;
 			if(templateItems.Length == 0) {
@@ -22,7 +22,7 @@ namespace CfmShared.Helpers {
 				return;
 			}
 
-			// Step 1.1: Setup metadata contents.
+			// Setup metadata contents.
 			PropertyItem templateItem = templateItems[0];
 			string valueArtist = "CFM 3.0";
 			string valueCopyright = "Sample Devices - a division of Zalrorio";
@@ -31,7 +31,7 @@ namespace CfmShared.Helpers {
 			DateTime dt = DateTime.Now;
 			string valueDateTaken = string.Format("{0} {1}", dt.ToShortDateString(), dt.ToLongTimeString());
 
-			// Step 2: Associate the metadata with the PNG image.
+			// Associate the metadata with the PNG image.
 			CfmImageHelper imageHelper = new CfmImageHelper(templateItem);
 			imageHelper.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.Artist, valueArtist);
 			imageHelper.SetMetadataString(snapshotImage, CfmImageHelper.PropertyTag.Copyright, valueCopyright);
