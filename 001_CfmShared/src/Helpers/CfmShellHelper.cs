@@ -239,8 +239,7 @@ namespace CfmShared.Helpers
             if (String.IsNullOrEmpty(applicationGroupName))
                 return;
 
-            ShellTarget target = new ShellTarget(applicationGroupName);
-            SetNextShellTarget(target);
+            SetNextShellTarget(new ShellTarget(applicationGroupName));
         }
 
         /// <summary>

@@ -180,8 +180,7 @@ namespace CfmShared.Helpers
                 retVal[i] = new CfmTimeZoneInfo(dotNetTimeZones[i]);
             }
 
-            ReadOnlyCollection<CfmTimeZoneInfo> timeZones = new ReadOnlyCollection<CfmTimeZoneInfo>(retVal);
-            return timeZones;
+            return new ReadOnlyCollection<CfmTimeZoneInfo>(retVal);
         }
 
         /// <summary>
