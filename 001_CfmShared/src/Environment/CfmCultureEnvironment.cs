@@ -107,7 +107,7 @@ namespace CfmShared.Environment
             String[] tokens = customLongTimePattern.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
 
             String customShortTimePattern = ci.DateTimeFormat.ShortTimePattern;
-            String longTimePatternFormat = String.Empty;
+            String rebuiltShortTimePattern = String.Empty;
 
             int start = 0;
             foreach (String token in tokens)
@@ -125,10 +125,10 @@ namespace CfmShared.Environment
                             // Copies the separator text between the previous token and this one;
                             // skipped tokens leave their span to be added before the next kept
                             // token.
-                            longTimePatternFormat += customLongTimePattern.Substring(start, index - start);
+                            rebuiltShortTimePattern += customLongTimePattern.Substring(start, index - start);
                         }
 
-                        longTimePatternFormat += token;
+                        rebuiltShortTimePattern += token;
 
                         break;
                     }
@@ -138,9 +138,9 @@ namespace CfmShared.Environment
             }
 
             // Only assigns when the rebuilt pattern differs from the current one.
-            if (String.CompareOrdinal(longTimePatternFormat, customShortTimePattern) != 0)
+            if (String.CompareOrdinal(rebuiltShortTimePattern, customShortTimePattern) != 0)
             {
-                ci.DateTimeFormat.ShortTimePattern = longTimePatternFormat;
+                ci.DateTimeFormat.ShortTimePattern = rebuiltShortTimePattern;
             }
         }
 
