@@ -39,7 +39,7 @@ namespace CfmShared.Laplacian
         {
             // Returns null when the frame lacks any source in the definition or has none of them.
             CfmStreamDouble resultStream = null;
-            int currentItems = 0;
+            int matchedSourceCount = 0;
             double[] eegData = null;
             CfmStreamDouble firstStream = null;
 
@@ -49,7 +49,7 @@ namespace CfmShared.Laplacian
 
                 if (laplacianDefinition.TryGetValue(stream.StreamId, out streamWeight))
                 {
-                    currentItems++;
+                    matchedSourceCount++;
                     CfmStreamDouble current = (CfmStreamDouble)stream;
                     if (firstStream == null)
                     {
@@ -75,7 +75,7 @@ namespace CfmShared.Laplacian
             }
             // The result is only built when every defined source was found, so a partial weighted
             // sum is never returned.
-            if (eegData != null && currentItems == this.laplacianDefinition.Count && firstStream != null)
+            if (eegData != null && matchedSourceCount == this.laplacianDefinition.Count && firstStream != null)
             {
                 // The new stream is created from the first matching source, which supplies the
                 // stream type and any other properties it copies.
