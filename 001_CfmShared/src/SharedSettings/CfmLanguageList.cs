@@ -88,8 +88,8 @@ namespace CfmShared.SharedSettings
         /// English lists use a comma; the other cultures here use a semicolon, because a comma is
         /// their decimal separator.
         /// </summary>
-        private static string CVS_EN = ",";
-        private static string CVS_EU = ";";
+        private static string CSV_EN = ",";
+        private static string CSV_EU = ";";
 
         /// <summary>
         /// Set in the static constructor to the English comma; used when the current culture has no
@@ -102,33 +102,33 @@ namespace CfmShared.SharedSettings
         /// false are still listed and can still be looked up.
         /// </summary>
         private static LanguageItem[] languageItems = {
-            new LanguageItem("English", "English", "en-US", true, CVS_EN),
-            new LanguageItem("French", "Fran\u00E7ais\n(French)", "fr-FR", true, CVS_EU),
-            new LanguageItem("German", "Deutsch\n(German)", "de-DE", true, CVS_EU),
-            new LanguageItem("Italian", "Italiano\n(Italian)", "it-IT", true, CVS_EU),
-            new LanguageItem("Spanish", "Espa\u00F1ol\n(Spanish)", "es-ES", true, CVS_EU, null, null, null, null, 0x040A),
-            new LanguageItem("Swedish", "Svenska\n(Swedish)", "sv-SE", true, CVS_EU),
-            new LanguageItem("Dutch", "Nederlands\n(Dutch)", "nl-NL", true, CVS_EU),
-            new LanguageItem("Danish", "Dansk\n(Danish)", "da-DK", true, CVS_EU),
-            new LanguageItem("Norwegian", "Norsk\n(Norwegian)", "nb-NO", true, CVS_EU),
-            new LanguageItem("Turkish", "T\u00FCrk\u00E7e\n(Turkish)", "tr-TR", true, CVS_EU),
-            new LanguageItem("Finnish", "Soumi\n(Finnish)", "fi-FI", true, CVS_EU),
-            new LanguageItem("Portuguese", "Português\n(Portuguese)", "pt-PT", true, CVS_EU),
-            new LanguageItem("Polish", "Polski\n(Polish)", "pl-PL", true, CVS_EU),
-            new LanguageItem("Russian", "P\u0443\u0441\u0441\u043A\u0438\u0439\n(Russian)", "ru-RU", true, CVS_EU),
+            new LanguageItem("English", "English", "en-US", true, CSV_EN),
+            new LanguageItem("French", "Fran\u00E7ais\n(French)", "fr-FR", true, CSV_EU),
+            new LanguageItem("German", "Deutsch\n(German)", "de-DE", true, CSV_EU),
+            new LanguageItem("Italian", "Italiano\n(Italian)", "it-IT", true, CSV_EU),
+            new LanguageItem("Spanish", "Espa\u00F1ol\n(Spanish)", "es-ES", true, CSV_EU, null, null, null, null, 0x040A),
+            new LanguageItem("Swedish", "Svenska\n(Swedish)", "sv-SE", true, CSV_EU),
+            new LanguageItem("Dutch", "Nederlands\n(Dutch)", "nl-NL", true, CSV_EU),
+            new LanguageItem("Danish", "Dansk\n(Danish)", "da-DK", true, CSV_EU),
+            new LanguageItem("Norwegian", "Norsk\n(Norwegian)", "nb-NO", true, CSV_EU),
+            new LanguageItem("Turkish", "T\u00FCrk\u00E7e\n(Turkish)", "tr-TR", true, CSV_EU),
+            new LanguageItem("Finnish", "Soumi\n(Finnish)", "fi-FI", true, CSV_EU),
+            new LanguageItem("Portuguese", "Português\n(Portuguese)", "pt-PT", true, CSV_EU),
+            new LanguageItem("Polish", "Polski\n(Polish)", "pl-PL", true, CSV_EU),
+            new LanguageItem("Russian", "P\u0443\u0441\u0441\u043A\u0438\u0439\n(Russian)", "ru-RU", true, CSV_EU),
             
-            new LanguageItem("Simplified Chinese", "\u7B80\u4F53\u4E2D\u6587\n(Chinese)", "zh-CN", false, CVS_EU),
-            new LanguageItem("Japanese", "\u65E5\u672C\u8A9E\n(Japanese)", "ja-JP", false, CVS_EU),
-            new LanguageItem("Greek", "\u0395\u03BB\u03BB\u03B7\u03BD\u03B9\u03BA\u03AC\n(Greek)", "el-GR", false, CVS_EU),
-            new LanguageItem("Czech", "\u010Cestina\n(Czech)", "cs-CZ", false, CVS_EU),
-            new LanguageItem("Brazilian", "Brasil\n(Brazilian)", "pt-BR", false, CVS_EU),
-            new LanguageItem("Hungarian", "Magyar\n(Hungarian)", "hu-HU", false, CVS_EU),
-            new LanguageItem("Slovenian", "Sloven\u0161\u010Dina\n(Slovenian)", "sl-SI", false, CVS_EU),
-            new LanguageItem("Lithuanian", "Lietuvi\u0173 kalba\n(Lithuanian)", "lt-LT", false, CVS_EU),
-            new LanguageItem("Romanian", "Rom\u00E2neşte\n(Romanian)", "ro-RO", false, CVS_EU),
-            new LanguageItem("Korean", "\uD55C\uAD6D\uC5B4/\uC870\uC120\uB9D0\n(Korean)", "ko-KR", false, CVS_EU),
-            new LanguageItem("Traditional Chinese", "\u7E41\u4F53\u4E2D\u6587\n(Chinese)", "zh-TW", false, CVS_EU),
-            new LanguageItem("Thai", "\u0E23\u0E32\u0E0A\u0E2D\u0E32\u0E13\u0E32\u0E08\u0E31\u0E01\u0E23\u0E44\u0E17\u0E22\n(Thai)", "th-TH", false, CVS_EU),
+            new LanguageItem("Simplified Chinese", "\u7B80\u4F53\u4E2D\u6587\n(Chinese)", "zh-CN", false, CSV_EU),
+            new LanguageItem("Japanese", "\u65E5\u672C\u8A9E\n(Japanese)", "ja-JP", false, CSV_EU),
+            new LanguageItem("Greek", "\u0395\u03BB\u03BB\u03B7\u03BD\u03B9\u03BA\u03AC\n(Greek)", "el-GR", false, CSV_EU),
+            new LanguageItem("Czech", "\u010Cestina\n(Czech)", "cs-CZ", false, CSV_EU),
+            new LanguageItem("Brazilian", "Brasil\n(Brazilian)", "pt-BR", false, CSV_EU),
+            new LanguageItem("Hungarian", "Magyar\n(Hungarian)", "hu-HU", false, CSV_EU),
+            new LanguageItem("Slovenian", "Sloven\u0161\u010Dina\n(Slovenian)", "sl-SI", false, CSV_EU),
+            new LanguageItem("Lithuanian", "Lietuvi\u0173 kalba\n(Lithuanian)", "lt-LT", false, CSV_EU),
+            new LanguageItem("Romanian", "Rom\u00E2neşte\n(Romanian)", "ro-RO", false, CSV_EU),
+            new LanguageItem("Korean", "\uD55C\uAD6D\uC5B4/\uC870\uC120\uB9D0\n(Korean)", "ko-KR", false, CSV_EU),
+            new LanguageItem("Traditional Chinese", "\u7E41\u4F53\u4E2D\u6587\n(Chinese)", "zh-TW", false, CSV_EU),
+            new LanguageItem("Thai", "\u0E23\u0E32\u0E0A\u0E2D\u0E32\u0E13\u0E32\u0E08\u0E31\u0E01\u0E23\u0E44\u0E17\u0E22\n(Thai)", "th-TH", false, CSV_EU),
         };
         /// <summary>
         /// Returns the live array, not a copy, so a caller that writes an element changes the list
@@ -149,12 +149,12 @@ namespace CfmShared.SharedSettings
         {
         }
         /// <summary>
-        /// Static field initializers run before this body, so CVS_EN is already assigned when it is
+        /// Static field initializers run before this body, so CSV_EN is already assigned when it is
         /// read here.
         /// </summary>
         static CfmLanguageList()
         {
-            CVS_DELIM_DEFAULT = CVS_EN;
+            CVS_DELIM_DEFAULT = CSV_EN;
         }
 
         /// <summary>

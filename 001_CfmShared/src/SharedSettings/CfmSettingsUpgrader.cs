@@ -102,16 +102,16 @@ namespace CfmShared.SharedSettings
 
 			var itemForThisVersion = GetVersionItem();
 
-			var pemviousVersionItem = GetPreviousVersionItem();
+			var previousVersionItem = GetPreviousVersionItem();
 
 			// First time run. Look for settings for previous version.
 
-			if (itemForThisVersion == null && pemviousVersionItem == null)
+			if (itemForThisVersion == null && previousVersionItem == null)
 			{
 				// First run ever
-				var retvalS = CreateSettingsForVersion();
+				var userConfigFilePath = CreateSettingsForVersion();
 
-				if (retvalS == null)
+				if (userConfigFilePath == null)
 				{
 					retval = ECfmSettingsManipulationReturn.ShowWarningAndExit;
 				}
@@ -120,12 +120,12 @@ namespace CfmShared.SharedSettings
 					retval = ECfmSettingsManipulationReturn.ExitProcess;
 				}
 			}
-			else if (itemForThisVersion == null && pemviousVersionItem != null)
+			else if (itemForThisVersion == null && previousVersionItem != null)
 			{
 				// First time run of this subversion of the software. Need to copy settings of the previous version.
 
 				// Move settings of the previous version
-				retval = CopyPreviousVersionSettings(pemviousVersionItem);
+				retval = CopyPreviousVersionSettings(previousVersionItem);
 
 			}
 			else if (itemForThisVersion != null)
@@ -167,7 +167,7 @@ namespace CfmShared.SharedSettings
 			}
 			else
 			{
-				retval = RepareSettings(currentVersionItem);
+				retval = RepairSettings(currentVersionItem);
 			}
 
 			return retval;
@@ -177,7 +177,7 @@ namespace CfmShared.SharedSettings
 		/// The broken folder is moved aside rather than deleted, so the last-known-good file can
 		/// still be read from its new location.
 		/// </summary>
-		private ECfmSettingsManipulationReturn RepareSettings(CfmSettingsSystemAbstractionItem currentVersionItem)
+		private ECfmSettingsManipulationReturn RepairSettings(CfmSettingsSystemAbstractionItem currentVersionItem)
 		{
 			// Go away - something is wrong and we can not deal with it
 			var retval = ECfmSettingsManipulationReturn.ExitProcess;

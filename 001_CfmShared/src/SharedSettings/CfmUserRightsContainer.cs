@@ -162,10 +162,10 @@ namespace CfmShared.SharedSettings
 			if (!HasUsers)
 			{
 				// Create Administrator and Guest - no grid checks
-				var retf = WalkUIStructure(mainMenuContainer, true);
-				this.items.Add(new CfmUserRightsItemAdmin(retf, true));
-				var ret = WalkUIStructure(mainMenuContainer, false);
-				this.items.Add(new CfmUserRightsItemGuest(ret, true));
+				var adminRightsRoot = WalkUIStructure(mainMenuContainer, true);
+				this.items.Add(new CfmUserRightsItemAdmin(adminRightsRoot, true));
+				var guestRightsRoot = WalkUIStructure(mainMenuContainer, false);
+				this.items.Add(new CfmUserRightsItemGuest(guestRightsRoot, true));
 				FillControl(listBoxUsers, this.items);
 				listBoxUsers.SelectedIndex = 0;
 				FillControl(comboBoxUser, this.items);
@@ -174,8 +174,8 @@ namespace CfmShared.SharedSettings
 			else
 			{
 				// Create a new user and select it
-				var ret = WalkUIStructure(mainMenuContainer, false);
-				var newItem = new CfmUserRightsItemOrdinaryUser(ret, this.UpdateNotifier, true);
+				var rightsRoot = WalkUIStructure(mainMenuContainer, false);
+				var newItem = new CfmUserRightsItemOrdinaryUser(rightsRoot, this.UpdateNotifier, true);
 				this.items.Add(newItem);
 				listBoxUsers.Items.Add(newItem);
 				listBoxUsers.SelectedIndex = listBoxUsers.Items.Count - 1;
@@ -342,14 +342,14 @@ namespace CfmShared.SharedSettings
 				{
 					// Select corresponding item node
 					var itemQuery = string.Format("UiItem[@controlName = '{0}']", control.Name);
-					var xemNode = menuItemNode.SelectSingleNode(itemQuery);
-					if (xemNode != null)
+					var itemNode = menuItemNode.SelectSingleNode(itemQuery);
+					if (itemNode != null)
 					{
 						// Enabled value should be present
 						var enabled = true;
 						try
 						{
-							enabled = bool.Parse(xemNode.Attributes["enabled"].Value);
+							enabled = bool.Parse(itemNode.Attributes["enabled"].Value);
 						}
 						catch
 						{
@@ -409,20 +409,20 @@ namespace CfmShared.SharedSettings
 		private static void ResetSubmenuToDefaultState(Control control)
 		{
 			// Not used in the production code
-			Control trg;
+			Control target;
 			if (control.Controls.Count == 1)
 			{
-				trg = control.Controls[0];
+				target = control.Controls[0];
 			}
 			else
 			{
-				trg = control;
+				target = control;
 			}
-			foreach (Control cctr in trg.Controls)
+			foreach (Control childControl in target.Controls)
 			{
 				if (control is ICfmUserRightsParticipant && ((ICfmUserRightsParticipant)control).RightsDisplayOrder != -1)
 				{
-					cctr.Enabled = true;
+					childControl.Enabled = true;
 				}
 			}
 		}
@@ -514,10 +514,10 @@ namespace CfmShared.SharedSettings
 			retval.Tag = par;
 			// Select corresponding item node
 			var itemQuery = string.Format("UiItem[@controlName='{0}']", ((Control)participant).Name);
-			var xeM = storedRights.SelectSingleNode(itemQuery);
+			var itemNode = storedRights.SelectSingleNode(itemQuery);
 			// bool.Parse throws on a missing or invalid attribute, which ends the whole Load in
 			// its catch.
-			retval.Checked = (xeM == null) ? false : bool.Parse(xeM.Attributes["enabled"].Value);
+			retval.Checked = (itemNode == null) ? false : bool.Parse(itemNode.Attributes["enabled"].Value);
 			switch (storedRights.Attributes["nodeType"].Value)
 			{
 				// User is always enabled
@@ -527,14 +527,14 @@ namespace CfmShared.SharedSettings
 			}
 			// Subitems are built only when the page node is stored, so an unstored multi-panel
 			// page gets no children.
-			if (par.Tag is Control && xeM != null) // is multi-panel page
+			if (par.Tag is Control && itemNode != null) // is multi-panel page
 			{
-				BuildPageSubmenu(storedRights.Attributes["nodeType"].Value, retval, (Control)par.Tag, xeM);
+				BuildPageSubmenu(storedRights.Attributes["nodeType"].Value, retval, (Control)par.Tag, itemNode);
 			}
 			return retval;
 		}
 
-		private static void BuildPageSubmenu(TreeNode retval, Control multiPanePage, bool defaultEnabled)
+		private static void BuildPageSubmenu(TreeNode pageNode, Control multiPanePage, bool defaultEnabled)
 		{
 			Control trg;
 			if (multiPanePage.Controls.Count == 1) //one panel
@@ -565,11 +565,11 @@ namespace CfmShared.SharedSettings
 				var newNode = new TreeNode(i.Text);
 				newNode.Tag = i;
 				newNode.Checked = defaultEnabled;
-				retval.Nodes.Add(newNode);
+				pageNode.Nodes.Add(newNode);
 			}
 		}
 
-		private static void BuildPageSubmenu(string nodeType, TreeNode retval, Control multiPanePage, XmlNode storedRights)
+		private static void BuildPageSubmenu(string nodeType, TreeNode pageNode, Control multiPanePage, XmlNode storedRights)
 		{
 			Control trg;
 			if (multiPanePage.Controls.Count == 1) //one panel
@@ -601,15 +601,15 @@ namespace CfmShared.SharedSettings
 				newNode.Tag = i;
 				// Select corresponding item node
 				var itemQuery = string.Format("UiItem[@controlName='{0}']", i.Name);
-				var xeM = storedRights.SelectSingleNode(itemQuery);
-				newNode.Checked = (xeM == null) ? false : bool.Parse(xeM.Attributes["enabled"].Value);
+				var itemNode = storedRights.SelectSingleNode(itemQuery);
+				newNode.Checked = (itemNode == null) ? false : bool.Parse(itemNode.Attributes["enabled"].Value);
 				switch (nodeType)
 				{
 					case NODETYPE_ADMIN: // User is always enabled
 						newNode.Checked = true; 
 						break;
 				}
-				retval.Nodes.Add(newNode);
+				pageNode.Nodes.Add(newNode);
 			}
 		}
 

@@ -20,7 +20,7 @@ namespace CfmShared.SharedSettings
       public CfmUserRightsItemOrdinaryUser(TreeNode rigthsRoot, NotifyUpdated updateNotifier, bool isNewItem)
          : base(Resources.UserTypeOrdinaryUser, true, rigthsRoot, updateNotifier, isNewItem)
       {
-         rightsRepresentation = new CfmUserRightsRepresentationOrdinaryUser(rigthsRoot, new NotifyUpdated(UpdateNotifierInterseptor));
+         rightsRepresentation = new CfmUserRightsRepresentationOrdinaryUser(rigthsRoot, new NotifyUpdated(UpdateNotifierInterceptor));
       }
 
       public CfmUserRightsItemOrdinaryUser(XmlNode userData, TreeNode rightsRoot, NotifyUpdated updateNotifier, bool isNewItem)
@@ -29,7 +29,7 @@ namespace CfmShared.SharedSettings
          AssignDataFromNode(userData);
       }
 
-      private void UpdateNotifierInterseptor()
+      private void UpdateNotifierInterceptor()
       {
          // Exists only to change ItemState.
          ItemState = ECfmEditableListItemState.Changed;

@@ -47,8 +47,8 @@ namespace CfmShared.SharedSettings
             else if (configurationType == ECfmApplicationContext.Service)
             {
                 Version executingVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-                String fullFileName = Path.Combine(CfmPathEnvironment.ServiceConfigurationFilePath, "Locations");
-                result = new CfmLocationsConfiguration(fullFileName, ECfmApplicationContext.Service, executingVersion);
+                String configurationPathRoot = Path.Combine(CfmPathEnvironment.ServiceConfigurationFilePath, "Locations");
+                result = new CfmLocationsConfiguration(configurationPathRoot, ECfmApplicationContext.Service, executingVersion);
                 ((CfmLocationsConfiguration)result).Load();
             }
             else
@@ -360,12 +360,12 @@ namespace CfmShared.SharedSettings
 
         private static CfmLocationConfigurationSection CreateLocationsConfigurationSection(ECfmApplicationContext configurationType)
         {
-            CfmLocationConfigurationElement defaultSection = new CfmLocationConfigurationElement();
+            CfmLocationConfigurationElement defaultLocation = new CfmLocationConfigurationElement();
 
-            FillDefaultLocation(configurationType, defaultSection);
+            FillDefaultLocation(configurationType, defaultLocation);
 
-            CfmLocationConfigurationElement archiveSection = null;
-            CfmLocationConfigurationElement usbSection = null;
+            CfmLocationConfigurationElement archiveLocation = null;
+            CfmLocationConfigurationElement usbLocation = null;
 
             switch (configurationType)
             {
@@ -374,20 +374,20 @@ namespace CfmShared.SharedSettings
 
                     if (configurationType == ECfmApplicationContext.Bedside || CREATE_ARCHIVE_FOR_VIEWER)
                     {
-                        archiveSection = new CfmLocationConfigurationElement();
+                        archiveLocation = new CfmLocationConfigurationElement();
 
                         FillUSBArchiveLocation(
                             configurationType,
-                            archiveSection,
+                            archiveLocation,
                             String.Format(Resources.LocationConfigurationArchiveDescriptionFormat, System.Environment.MachineName),
                             Resources.LocationConfigurationNameOfArchive);
                     }
 
-                    usbSection = new CfmLocationConfigurationElement();
+                    usbLocation = new CfmLocationConfigurationElement();
                     
                     FillUSBLocation(
                         configurationType, 
-                        usbSection, 
+                        usbLocation, 
                         true, 
                         String.Format(Resources.LocationConfigurationUSBDescriptionFormat, System.Environment.MachineName), 
                         Resources.LocationConfigurationUSBNameClient);
@@ -403,16 +403,16 @@ namespace CfmShared.SharedSettings
             CfmLocationConfigurationSection result = new CfmLocationConfigurationSection();
 
             result.SectionInformation.AllowExeDefinition = ConfigurationAllowExeDefinition.MachineToLocalUser;
-            result.Locations.Add(defaultSection);
+            result.Locations.Add(defaultLocation);
 
-            if (archiveSection != null)
+            if (archiveLocation != null)
             {
-                result.Locations.Add(archiveSection);
+                result.Locations.Add(archiveLocation);
             }
 
-            if (usbSection != null)
+            if (usbLocation != null)
             {
-                result.Locations.Add(usbSection);
+                result.Locations.Add(usbLocation);
             }
 
             return result;
