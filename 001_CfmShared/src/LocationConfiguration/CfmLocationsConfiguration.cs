@@ -613,23 +613,23 @@ namespace CfmShared.LocationConfiguration
         /// <summary>
         /// Given a numeric representation of a version (1.1.1) creates a string representation.
         /// </summary>
-        /// <param name="currentVersion">The current version numeric representation.</param>
+        /// <param name="version">The current version numeric representation.</param>
         /// <returns>
         /// A string with version representation
         /// </returns>
         /// <exception cref="System.ArgumentException"></exception>
         //--------------------------------------------------------------------------------------------------------
         [ ExcludeFromCodeCoverage( Justification = "Unable to unit test, depends on OS special folders" ) ]
-        private static string AbbreviateVersion( int [ ] currentVersion )
+        private static string AbbreviateVersion( int [ ] version )
         {
             string abbreviatedVersion = String.Empty;
             // Anything with fewer than three components is rejected. Extra components are ignored.
-            if ( currentVersion == null || currentVersion.Length < 3 )
+            if ( version == null || version.Length < 3 )
             {
                 throw new ArgumentException();
             }
 
-            abbreviatedVersion = String.Format( "{0}.{1}.{2}", currentVersion[ 0 ], currentVersion[ 1 ], currentVersion[ 2 ] );
+            abbreviatedVersion = String.Format( "{0}.{1}.{2}", version[ 0 ], version[ 1 ], version[ 2 ] );
 
             return abbreviatedVersion;
         }
