@@ -31,10 +31,10 @@ namespace CfmShared.StateMachine
 
         public virtual void ChangeState(TStateTag newState)
         {
-            TStateTag stateTag = CurrentStateTag;
+            TStateTag previousStateTag = CurrentStateTag;
             SetCurrentStateTag(newState);
 
-            LogManager.GetCurrentClassLogger().Trace("{0} changed state from {1} to {2}.", GetType(), stateTag, newState);
+            LogManager.GetCurrentClassLogger().Trace("{0} changed state from {1} to {2}.", GetType(), previousStateTag, newState);
         }
 
         #endregion
