@@ -48,13 +48,13 @@ namespace CfmShared.ProcessingUnits
 
 			foreach (CfmStream stream in frame)
 			{
-				NameIndexPair nicnp;
-				if (eegNamesDictionary.TryGetValue(stream.StreamId, out nicnp))
+				NameIndexPair nameIndexPair;
+				if (eegNamesDictionary.TryGetValue(stream.StreamId, out nameIndexPair))
 				{
 					CfmStreamEeg cfmStreamEeg = (CfmStreamEeg)stream;
 					double[] eegdata = cfmStreamEeg.GetInternalData<double>();
 					double[] cfmdata;
-					DoAnalyze(nicnp.Index, eegdata, out cfmdata);
+					DoAnalyze(nameIndexPair.Index, eegdata, out cfmdata);
 
 					// Frames that produce no output data are not added, and if none produce data
 					// no event is raised.
@@ -63,7 +63,7 @@ namespace CfmShared.ProcessingUnits
 						if (results == null)
 							results = new CfmDataFrame(frame.FrameTime);
 
-						results.AddStreamBuffer(new CfmStreamCfm(nicnp.Name, cfmdata));
+						results.AddStreamBuffer(new CfmStreamCfm(nameIndexPair.Name, cfmdata));
 					}
 				}
 			}
@@ -86,11 +86,11 @@ namespace CfmShared.ProcessingUnits
 		public void PrepareForSampling(byte savedConfigurationId, System.Xml.XmlDocument configuration)
 		{
 			eegNamesDictionary.Clear();
-			XmlNodeList nl = configuration.SelectNodes("DataPathConfiguration/Processors/CfmProcessingUnitCfmDataStream/Channel");
+			XmlNodeList channelNodes = configuration.SelectNodes("DataPathConfiguration/Processors/CfmProcessingUnitCfmDataStream/Channel");
 
 			// add elements into name-translation dictionary
-			for (int n = 0; n < nl.Count; ++n)
-				eegNamesDictionary.Add(nl[n].Attributes["source"].InnerText, new NameIndexPair(nl[n].Attributes["destination"].InnerText, n));
+			for (int n = 0; n < channelNodes.Count; ++n)
+				eegNamesDictionary.Add(channelNodes[n].Attributes["source"].InnerText, new NameIndexPair(channelNodes[n].Attributes["destination"].InnerText, n));
 
 			InitAnalyzers(eegNamesDictionary.Count);
 		}

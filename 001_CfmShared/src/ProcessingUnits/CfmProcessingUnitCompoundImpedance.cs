@@ -52,10 +52,10 @@ namespace CfmShared.ProcessingUnits
 			List<CfmStreamDouble> result = new List<CfmStreamDouble>();
 			foreach (ImpedanceCalculator calculator in calculators)
 			{
-				CfmStreamDouble tmp = calculator.CalculateImpedance(source);
-                if (tmp != null)
+				CfmStreamDouble impedanceStream = calculator.CalculateImpedance(source);
+                if (impedanceStream != null)
                 {
-                    result.Add(tmp);
+                    result.Add(impedanceStream);
                 }
 			}
 			return result;
@@ -69,15 +69,15 @@ namespace CfmShared.ProcessingUnits
 		public void ProcessDataFrame(CfmDataFrame frame)
 		{
 			CfmDataFrame result = null;
-            List<CfmStreamDouble> histograms = CalculateImpedance(frame);
+            List<CfmStreamDouble> impedanceStreams = CalculateImpedance(frame);
 
-            foreach (CfmStreamDouble histogram in histograms)
+            foreach (CfmStreamDouble impedanceStream in impedanceStreams)
             {
                 if (result == null)
                 {
                     result = new CfmDataFrame(frame.FrameTime);
                 }
-                result.AddStreamBuffer(histogram);
+                result.AddStreamBuffer(impedanceStream);
             }
 
             EventHandler<CfmEventArgsDataFrame> tmpEvent = this.DataProcessed;

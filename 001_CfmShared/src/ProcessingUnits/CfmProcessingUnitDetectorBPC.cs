@@ -208,10 +208,10 @@ namespace CfmShared.ProcessingUnits
 
                 if (impNamesDictionary.TryGetValue(stream.StreamId, out ind))
                 {
-                    var streamCfm = (CfmStreamDouble)stream;
+                    var impedanceStream = (CfmStreamDouble)stream;
                     if (!IgnoreImpedanceValuesForBPC)
                     {
-                        ImpedanceData[ind] = streamCfm.GetInternalData<double>()[0];
+                        ImpedanceData[ind] = impedanceStream.GetInternalData<double>()[0];
                     }
                     else
                     {
@@ -303,7 +303,7 @@ namespace CfmShared.ProcessingUnits
             var samplingFrequencyNode = configuration.SelectSingleNode("DataPathConfiguration/SamplingFrequency/Frequency");
             // Each channel is declared to the detector at half the configured sampling frequency,
             // e.g. 256 becomes 128.
-            var bestResFreqString = double.Parse(samplingFrequencyNode.Attributes["value"].InnerText) / 2;
+            var channelFrequency = double.Parse(samplingFrequencyNode.Attributes["value"].InnerText) / 2;
 
             cfmNamesDictionary.Clear();
             var nodeChannels = configuration.SelectNodes("DataPathConfiguration/Processors/CfmProcessingUnitDetectorBPC/Channel");
@@ -313,7 +313,7 @@ namespace CfmShared.ProcessingUnits
             {
                 cfmNamesDictionary.Add(nodeChannels[i].Attributes["source"].InnerText, i);
 
-                channelsArray[i].frequency = bestResFreqString;
+                channelsArray[i].frequency = channelFrequency;
                 channelsArray[i].chtype = 0;
                 // Channels start as bad until impedance values have been received.
                 channelsArray[i].status = -2; // bad on start, will be updated with correct impedance values later

@@ -49,12 +49,12 @@ namespace CfmShared.ProcessingUnits
 		#region Protected methods
 		protected void FireResult(DateTime cfmDataTime, CfmStreamScoringEvent buffer)
 		{
-			CfmDataFrame rv = new CfmDataFrame(cfmDataTime);
-			rv.AddStreamBuffer(buffer);
+			CfmDataFrame resultFrame = new CfmDataFrame(cfmDataTime);
+			resultFrame.AddStreamBuffer(buffer);
 			EventHandler<CfmEventArgsDataFrame> handler = DataProcessed;
 			if (handler != null)
 			{
-				var args = new CfmEventArgsDataFrame(rv);
+				var args = new CfmEventArgsDataFrame(resultFrame);
 				handler(this, args);
 			}
 		}
@@ -82,11 +82,11 @@ namespace CfmShared.ProcessingUnits
 				if (eegNamesDictionary.TryGetValue(stream.StreamId, out streamChannel))
 				{
 					var streamEeg = (CfmStreamEeg)stream;
-					double[] data1 = streamEeg.GetInternalData<double>();
-					data[streamChannel] = new double[data1.Length];
-					for (int j = 0; j < data1.Length; j++)
+					double[] eegSamples = streamEeg.GetInternalData<double>();
+					data[streamChannel] = new double[eegSamples.Length];
+					for (int j = 0; j < eegSamples.Length; j++)
 					{
-						data[streamChannel][j] = data1[j];
+						data[streamChannel][j] = eegSamples[j];
 					}
 				}
 			}
@@ -123,9 +123,9 @@ namespace CfmShared.ProcessingUnits
 					}
 					else
 					{
-						CfmDetectorHelperData ibiData = new CfmDetectorHelperData(channels.ToArray(), detectorOutput[eventNumber].data, detectorOutput[eventNumber].type);
-						CfmStreamDetectorHelper ibiEvent = new CfmStreamDetectorHelper(interval, -1, ibiData);
-						FireResult(frame.FrameTime, ibiEvent);
+						CfmDetectorHelperData helperData = new CfmDetectorHelperData(channels.ToArray(), detectorOutput[eventNumber].data, detectorOutput[eventNumber].type);
+						CfmStreamDetectorHelper helperEvent = new CfmStreamDetectorHelper(interval, -1, helperData);
+						FireResult(frame.FrameTime, helperEvent);
 					}					
 				}
 			}

@@ -69,12 +69,12 @@ namespace CfmShared.ProcessingUnits
 		#region Protected methods
 		protected void FireResult(DateTime cfmDataTime, CfmStreamScoringEvent buffer)
 		{
-			CfmDataFrame rv = new CfmDataFrame(cfmDataTime);
-			rv.AddStreamBuffer(buffer);
+			CfmDataFrame resultFrame = new CfmDataFrame(cfmDataTime);
+			resultFrame.AddStreamBuffer(buffer);
 			EventHandler<CfmEventArgsDataFrame> handler = DataProcessed;
 			if (handler != null)
 			{
-				var args = new CfmEventArgsDataFrame(rv);
+				var args = new CfmEventArgsDataFrame(resultFrame);
 				handler(this, args);
 			}
 		}
@@ -102,11 +102,11 @@ namespace CfmShared.ProcessingUnits
 				if (eegNamesDictionary.TryGetValue(stream.StreamId, out streamChannel))
 				{
 					var streamEeg = (CfmStreamEeg)stream;
-					double[] data1 = streamEeg.GetInternalData<double>();
-					data[streamChannel] = new double[data1.Length];
-					for (int j = 0; j < data1.Length; j++)
+					double[] eegSamples = streamEeg.GetInternalData<double>();
+					data[streamChannel] = new double[eegSamples.Length];
+					for (int j = 0; j < eegSamples.Length; j++)
 					{
-						data[streamChannel][j] = data1[j];
+						data[streamChannel][j] = eegSamples[j];
 					}
 				}
 			}
@@ -177,7 +177,7 @@ namespace CfmShared.ProcessingUnits
 				DateTime eventBeginTime = DateTime.FromFileTimeUtc(detectorEvent.begin);
 				TimeSpan eventDuration = DateTime.FromFileTimeUtc(detectorEvent.end) - DateTime.FromFileTimeUtc(detectorEvent.begin);
 				CfmTimeInterval interval = new CfmTimeInterval(DateTime.FromFileTimeUtc(detectorEvent.begin), eventDuration);
-				string channel = GetChanelNameFromNumber(detectorEvent.chan[i]);
+				string channel = GetChannelNameFromNumber(detectorEvent.chan[i]);
 				// An unknown channel number stops processing of this whole event, including its
 				// remaining channels.
 				if (channel == null)
@@ -227,19 +227,19 @@ namespace CfmShared.ProcessingUnits
 				}
 				else
 				{
-					CfmDetectorHelperData ibiData = new CfmDetectorHelperData(new[] { channel }, detectorEvent.data, detectorEvent.type);
-					CfmStreamDetectorHelper ibiEvent = new CfmStreamDetectorHelper(interval, -1, ibiData);
-					FireResult(frameTime, ibiEvent);
+					CfmDetectorHelperData helperData = new CfmDetectorHelperData(new[] { channel }, detectorEvent.data, detectorEvent.type);
+					CfmStreamDetectorHelper helperEvent = new CfmStreamDetectorHelper(interval, -1, helperData);
+					FireResult(frameTime, helperEvent);
 				}
 			}
 		}
 
-		private string GetChanelNameFromNumber(uint p)
+		private string GetChannelNameFromNumber(uint channelNumber)
 		{
 			string channel = null;
 			foreach (var keyValuePair in eegNamesDictionary)
 			{
-				if (keyValuePair.Value == p)
+				if (keyValuePair.Value == channelNumber)
 				{
 					channel = keyValuePair.Key;
 					break;
@@ -302,10 +302,10 @@ namespace CfmShared.ProcessingUnits
 			List<string> channelNames = new List<string>();
 			for (int i = 0; i < sourceNodeCollection.Count; i++)
 			{
-				string nameNode = sourceNodeCollection[i].Attributes["source"].InnerText;
-				eegNamesDictionary.Add(nameNode, i);
+				string channelName = sourceNodeCollection[i].Attributes["source"].InnerText;
+				eegNamesDictionary.Add(channelName, i);
 				// Every channel begins with an empty slot, meaning no event is open.
-				demultiplexedSlots.Add(nameNode, null);
+				demultiplexedSlots.Add(channelName, null);
 				channel_struct[i].frequency = SamplingFrequency;
 				channel_struct[i].chtype = 0;
 				channel_struct[i].status = 1;

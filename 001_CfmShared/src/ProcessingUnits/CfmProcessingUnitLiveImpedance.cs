@@ -97,34 +97,34 @@ namespace CfmShared.ProcessingUnits
 					// 2) Add it to the previous mean impedance value
 					// 3) Divide by the number of streams to get the average impedance in the frame
 					//
-					double[] imp = impStream.GetInternalData<double>();
-					double tmp = 0;
-					for(int j=0; j<imp.Length; j++)
+					double[] impedanceSamples = impStream.GetInternalData<double>();
+					double averageImpedance = 0;
+					for(int j=0; j<impedanceSamples.Length; j++)
 					{
-						tmp += imp[j];
+						averageImpedance += impedanceSamples[j];
 					}
 					// An empty buffer would give 0/0, which is NaN, so it is skipped to keep NaN
 					// out of every later average for that slot.
-					if (imp.Length == 0)
+					if (impedanceSamples.Length == 0)
 					{
 						continue;
 					}
-					tmp /= imp.Length;
+					averageImpedance /= impedanceSamples.Length;
 					// This is an exponential average with weight one half, not a true mean. For
 					// example, a stored 0 and a buffer mean of 100 give 50, and the next 100 gives
 					// 75.
-					tmp = (tmp + impedanceData[i])/2;		// Overall average
+					averageImpedance = (averageImpedance + impedanceData[i])/2;		// Overall average
 
 					// The average is updated for every frame, even the throttled ones, so values
 					// keep smoothing between UI updates.
-					impedanceData[i] = tmp;
+					impedanceData[i] = averageImpedance;
 
 					// Update the Impedance Monitor view only every updateInterval seconds to not overload the solver
 					if (timeSinceLastFrame.TotalSeconds >= this.updateInterval)
 					{
 						// Either all matching streams in a frame are sent or none are, because the
 						// interval is checked against one shared timestamp.
-						impedanceList.Add(new CfmLiveImpedanceData(stream.StreamId, tmp));
+						impedanceList.Add(new CfmLiveImpedanceData(stream.StreamId, averageImpedance));
 					}
 				}
 			}
