@@ -263,11 +263,11 @@ namespace CfmShared.Monitoring
             ThreadPool.QueueUserWorkItem( new WaitCallback( ThreadPersist ), rawValue);
         }
 
-        private void ThreadPersist( object task )
+        private void ThreadPersist( object state )
         {
             NLog.LogManager.GetCurrentClassLogger().Trace("@@@@@@@@@@@@@ Thread from {0} id {1}", "CfmPerformanceCounterNumberOfItems64Persistent", ZalrorioWinApiHelpers.WinApi.GetCurrentThreadId());
 
-            long rawValue = (long)task;
+            long rawValue = (long)state;
 
             // Queued writes for the same type are serialized, but they are not ordered, so an
             // older value could be written last.

@@ -46,8 +46,8 @@ namespace CfmShared.Monitoring
 								FileMode.OpenOrCreate,
 								countersStorage))
 				{
-					BinaryWriter br = new BinaryWriter(countersWriteStream);
-					br.Write(elementValue);
+					BinaryWriter storageWriter = new BinaryWriter(countersWriteStream);
+					storageWriter.Write(elementValue);
 					countersWriteStream.Close();
 				}
 
@@ -68,10 +68,10 @@ namespace CfmShared.Monitoring
 										FileMode.Open,
 										countersStorage))
 				{
-					BinaryReader br = new BinaryReader(counterReadStream);
+					BinaryReader storageReader = new BinaryReader(counterReadStream);
 					// If the file does not exist, FileMode.Open throws, the error is logged and
 					// elementValue keeps its prior value.
-					elementValue = br.ReadString();
+					elementValue = storageReader.ReadString();
 					counterReadStream.Close();
 				}
 			}

@@ -45,8 +45,8 @@ namespace CfmShared.Monitoring
 								FileMode.OpenOrCreate,
 								countersStorage))
 				{
-					BinaryWriter br = new BinaryWriter(countersWriteStream);
-					br.Write(elementValue);
+					BinaryWriter storageWriter = new BinaryWriter(countersWriteStream);
+					storageWriter.Write(elementValue);
 					countersWriteStream.Close();
 				}
 
@@ -70,8 +70,8 @@ namespace CfmShared.Monitoring
 										FileMode.Open,
 										countersStorage))
 				{
-					BinaryReader br = new BinaryReader(counterReadStream);
-					elementValue = br.ReadString();
+					BinaryReader storageReader = new BinaryReader(counterReadStream);
+					elementValue = storageReader.ReadString();
 					counterReadStream.Close();
 				}
 			}
