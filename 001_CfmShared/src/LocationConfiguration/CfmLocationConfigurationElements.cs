@@ -20,7 +20,7 @@ namespace CfmShared.LocationConfiguration
         {
             get
             {
-                return (ICfmLocationConfigurationElement)list[index];
+                return list[index];
             }
 
             set
@@ -36,7 +36,7 @@ namespace CfmShared.LocationConfiguration
             get
             {
                 // An unknown name throws KeyNotFoundException rather than returning null.
-                return (ICfmLocationConfigurationElement)dictionary[name];
+                return dictionary[name];
             }
         }
 
