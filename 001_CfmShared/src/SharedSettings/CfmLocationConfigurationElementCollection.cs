@@ -86,8 +86,7 @@ namespace CfmShared.SharedSettings {
 		public ICfmLocationConfigurationElement Create()
 		{
 			// The new element is not added. Call Add to store it.
-			var newElement = CreateNewElement();
-			return newElement as ICfmLocationConfigurationElement;
+			return CreateNewElement() as ICfmLocationConfigurationElement;
 		}
 
 		#endregion

@@ -343,8 +343,7 @@ namespace CfmShared.SharedSettings
         {
             get
             {
-                object val = base[_locationType];
-                return ((ECfmLocationType)(val));
+                return ((ECfmLocationType)(base[_locationType]));
                 
             }
             set

@@ -47,7 +47,6 @@ namespace CfmShared.SharedSettings
                 return decodedVersion;
             }
             int i;
-            int j;
             try
             {
                 if (aux.Length == 4)
@@ -57,8 +56,7 @@ namespace CfmShared.SharedSettings
                     {
                         try
                         {
-                            j = int.Parse(aux[i]);
-                            decodedVersion[i] = j;
+                            decodedVersion[i] = int.Parse(aux[i]);
                         }
                         catch
                         {
