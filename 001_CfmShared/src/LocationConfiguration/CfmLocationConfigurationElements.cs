@@ -58,8 +58,7 @@ namespace CfmShared.LocationConfiguration
            
         public ICfmLocationConfigurationElement Create()
         {
-            CfmLocationConfigurationElementService element = new CfmLocationConfigurationElementService();
-            return element;
+            return new CfmLocationConfigurationElementService();
         }
 
         public IEnumerator GetEnumerator()
