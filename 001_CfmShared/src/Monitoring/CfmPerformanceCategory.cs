@@ -190,12 +190,10 @@ namespace CfmShared.Monitoring
 
         internal CounterCreationData GetCreationData()
         {
-            CounterCreationData creationData = new CounterCreationData(
+            return new CounterCreationData(
                 counterName,
                 counterHelp,
                 counterType );
-
-            return creationData;
         }
 
         public PerformanceCounter Instance
