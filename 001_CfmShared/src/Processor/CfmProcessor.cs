@@ -162,9 +162,7 @@ namespace CfmShared.Processor
         // Creates the processing units
         protected override List<ICfmProcessingUnit> CreateProcessingUnits(XmlDocument dataPathConfiguration, CultureInfo messageCulture) {
 
-            var ret = new List<ICfmProcessingUnit>();
-
-            return ret;
+            return new List<ICfmProcessingUnit>();
         }
     }
 
