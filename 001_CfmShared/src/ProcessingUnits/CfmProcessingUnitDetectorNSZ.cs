@@ -74,8 +74,7 @@ namespace CfmShared.ProcessingUnits
 			EventHandler<CfmEventArgsDataFrame> handler = DataProcessed;
 			if (handler != null)
 			{
-				var args = new CfmEventArgsDataFrame(resultFrame);
-				handler(this, args);
+				handler(this, new CfmEventArgsDataFrame(resultFrame));
 			}
 		}
 		#endregion
