@@ -182,8 +182,8 @@ namespace  RENTAVIA.CFM.Analyzers
         public int value;               // event parameter Value
 
         /// <summary>
-        /// Parameter ids. PARAM_KOS_IMP is the 2 the BPC detector passes as a literal; the other
-        /// values are assumed.
+        /// Parameter ids. PARAM_KOS_IMP, the impedance threshold every detector passes, is 2; the
+        /// other values are assumed.
         /// </summary>
         public enum ENUM_PARAM
         {

@@ -158,24 +158,24 @@ namespace CfmShared.ProcessingUnits
                     var eventType = ECfmScoringEventType.Automatic_Unscorable;
                     switch ((int)detected[i].subt)
                     {
-                        case 0:
+                        case (int)EVENT_SUBT.CNV:
                             eventType = ECfmScoringEventType.Automatic_ContinuousNormalVoltage;
                             break;
-                        case -1:
+                        case (int)EVENT_SUBT.DNV:
                             eventType = ECfmScoringEventType.Automatic_Discontinuous;
                             break;
-                        case -2:
-                        case -6:
+                        case (int)EVENT_SUBT.BS:
+                        case (int)EVENT_SUBT.IBI:
                             eventType = ECfmScoringEventType.Automatic_BurstSuppression;
                             break;
-                        case -3:
+                        case (int)EVENT_SUBT.LV:
                             eventType = ECfmScoringEventType.Automatic_ContinuousLowVoltage;
                             break;
-                        case -4:
+                        case (int)EVENT_SUBT.FT:
                             eventType = ECfmScoringEventType.Automatic_Isoelectric;
                             break;
-                        case -5:
-                        case 1:
+                        case (int)EVENT_SUBT.NSZ:
+                        case (int)EVENT_SUBT.HZ:
                             eventType = ECfmScoringEventType.Automatic_Unscorable;
                             break;
                     }
@@ -388,7 +388,7 @@ namespace CfmShared.ProcessingUnits
              lock (m_lock)
              {
                  var parameters = new PARAM_STRUCT[1];
-                 parameters[0].id = 2;
+                 parameters[0].id = (int)PARAM_STRUCT.ENUM_PARAM.PARAM_KOS_IMP;
                  parameters[0].value = (int) SharedSettings.CommonUserSettings.ImpedanceCautionTreshold;
 
                  m_Detector = new RENTAVIA.CFM.Analyzers.Detector();
