@@ -276,9 +276,9 @@ namespace CfmServer
             // Note: Shut down all hosts here in same thread to make sure all are properly stopped before persisting state configuration
             lock (this.hostedLocations)
             {
-                foreach (CfmDrivePinger pinger2 in this.networkSharePingers)
+                foreach (CfmDrivePinger networkSharePinger in this.networkSharePingers)
                 {
-                    pinger2.StopPinging();
+                    networkSharePinger.StopPinging();
                 }
 
                 foreach (HostingSet set in this.hostedLocations)
@@ -309,9 +309,9 @@ namespace CfmServer
             CfmLocation cfmLocation = new CfmLocation(locationConfiguration, this.hostingStopEvent, Thread.CurrentThread.CurrentCulture);
 
             // create hosting based on given base address
-            String tcpBinding = String.Format("net.tcp://localhost:{0}/CfmStorageServer/", locationConfiguration.Port);
-            String httpBinding = String.Format("http://localhost:{0}/CfmStorageServer/", locationConfiguration.Port - 1);
-            Uri[] baseAddresses = locationConfiguration.ExposeMex ? new Uri[] { new Uri(tcpBinding), new Uri(httpBinding) } : new Uri[] { new Uri(tcpBinding) };
+            String tcpAddress = String.Format("net.tcp://localhost:{0}/CfmStorageServer/", locationConfiguration.Port);
+            String httpAddress = String.Format("http://localhost:{0}/CfmStorageServer/", locationConfiguration.Port - 1);
+            Uri[] baseAddresses = locationConfiguration.ExposeMex ? new Uri[] { new Uri(tcpAddress), new Uri(httpAddress) } : new Uri[] { new Uri(tcpAddress) };
             locationHost = new ServiceHost(cfmLocation, baseAddresses);
 
             if (locationConfiguration.ExposeMex)
@@ -339,19 +339,19 @@ namespace CfmServer
 
             // expose ICfmLocation interface
             // bind it with TCP binding
-            NetTcpBinding tcpBinding1 = new NetTcpBinding(SecurityMode.None, true);
-            if (tcpBinding1.ReliableSession != null) tcpBinding1.ReliableSession.InactivityTimeout = TimeSpan.MaxValue;
-            tcpBinding1.OpenTimeout = TimeSpan.MaxValue;
-            tcpBinding1.ReceiveTimeout = TimeSpan.MaxValue;
-            tcpBinding1.MaxBufferPoolSize = 104857600;
-            tcpBinding1.MaxBufferSize = 10485760; // 10MB
-            tcpBinding1.MaxReceivedMessageSize = 10485760; // 10MB
-            tcpBinding1.ReaderQuotas.MaxArrayLength = 1048576; // 1MB
-            tcpBinding1.ReaderQuotas.MaxBytesPerRead = 1048576; // 1MB
-            tcpBinding1.ReaderQuotas.MaxNameTableCharCount = 1048576;
+            NetTcpBinding tcpBinding = new NetTcpBinding(SecurityMode.None, true);
+            if (tcpBinding.ReliableSession != null) tcpBinding.ReliableSession.InactivityTimeout = TimeSpan.MaxValue;
+            tcpBinding.OpenTimeout = TimeSpan.MaxValue;
+            tcpBinding.ReceiveTimeout = TimeSpan.MaxValue;
+            tcpBinding.MaxBufferPoolSize = 104857600;
+            tcpBinding.MaxBufferSize = 10485760; // 10MB
+            tcpBinding.MaxReceivedMessageSize = 10485760; // 10MB
+            tcpBinding.ReaderQuotas.MaxArrayLength = 1048576; // 1MB
+            tcpBinding.ReaderQuotas.MaxBytesPerRead = 1048576; // 1MB
+            tcpBinding.ReaderQuotas.MaxNameTableCharCount = 1048576;
 
-            locationHost.AddServiceEndpoint(typeof(ICfmLocation), tcpBinding1, "ICfmLocation");
-            locationHost.AddServiceEndpoint(typeof(ICfmStudy), tcpBinding1, "ICfmStudy");
+            locationHost.AddServiceEndpoint(typeof(ICfmLocation), tcpBinding, "ICfmLocation");
+            locationHost.AddServiceEndpoint(typeof(ICfmStudy), tcpBinding, "ICfmStudy");
 
             foreach (ServiceEndpoint se in locationHost.Description.Endpoints)
             {

@@ -35,32 +35,32 @@ namespace CfmServer.Signal
         {
             this.PrepareForSampling(e.SavedConfigurationId, e.DataPathConfigurationXml);
 
-            EventHandler<CfmEventArgsSamplingStarted> lh_started = this.SamplingDataStarted;
-            if (lh_started != null)
-                lh_started(this, e);
+            EventHandler<CfmEventArgsSamplingStarted> handler = this.SamplingDataStarted;
+            if (handler != null)
+                handler(this, e);
         }
 
         void events_SamplingDataArrived(object sender, CfmEventArgsDataFrame e)
         {
             this.laplacianSet.CalculateLaplacianFrame(e.EventPayload);
 
-            EventHandler<CfmEventArgsDataFrame> lh_arrived = this.SamplingDataArrived;
-            if (lh_arrived != null)
-                lh_arrived(this, e);
+            EventHandler<CfmEventArgsDataFrame> handler = this.SamplingDataArrived;
+            if (handler != null)
+                handler(this, e);
         }
 
         private void events_UnexpectedStopSampling(object sender, CfmEventArgsSamplingStarted e)
         {
-            EventHandler<CfmEventArgsSamplingStarted> lh_unexpected = this.UnexpectedStopSampling;
-            if (lh_unexpected != null)
-                lh_unexpected(this, e);
+            EventHandler<CfmEventArgsSamplingStarted> handler = this.UnexpectedStopSampling;
+            if (handler != null)
+                handler(this, e);
         }
 
         private void events_SamplingDataStopped(object sender, EventArgs e)
         {
-            EventHandler<EventArgs> lh_stopped = this.SamplingDataStopped;
-            if (lh_stopped != null)
-                lh_stopped(this, e);
+            EventHandler<EventArgs> handler = this.SamplingDataStopped;
+            if (handler != null)
+                handler(this, e);
         }
 
         #region ICfmDataPathEvents Members

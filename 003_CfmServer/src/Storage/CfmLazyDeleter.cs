@@ -113,8 +113,8 @@ namespace CfmServer.Storage
                 {
                     // A random pick means a directory that keeps failing to delete cannot block
                     // the others; with 3 candidates, each has a one in three chance per pass.
-                    int rnd = new Random ().Next ( unusedDirectories.Length );
-                    DeleteDirectory ( unusedDirectories [ rnd ] );
+                    int randomIndex = new Random ().Next ( unusedDirectories.Length );
+                    DeleteDirectory ( unusedDirectories [ randomIndex ] );
                 }
 
             } while ( !stopEvent.WaitOne ( ITERATION_INTERVAL, false ) );

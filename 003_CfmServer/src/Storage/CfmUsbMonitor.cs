@@ -48,11 +48,11 @@ namespace CfmServer.Storage
       {
         try
         {
-          UsbDriveMonitor.StopDelegate myDelegate = () =>
+          UsbDriveMonitor.StopDelegate stopMonitor = () =>
           {
             usbDriveMonitor.Stop();
           };
-          usbDriveMonitor.Invoke(myDelegate);
+          usbDriveMonitor.Invoke(stopMonitor);
         }
         catch (Exception e)
         {
