@@ -351,16 +351,16 @@ namespace  RENTAVIA.CFM.Analyzers
                   int outsize = Marshal.SizeOf(typeof(DETECTOR_OUTPUT));
 
                  IntPtr ibuffer = Marshal.AllocHGlobal(datasize);
-                 IntPtr ibuffer2 = Marshal.AllocHGlobal(extsize);
+                 IntPtr extbuffer = Marshal.AllocHGlobal(extsize);
                  IntPtr obuffer = Marshal.AllocHGlobal(outsize);
 
                  Marshal.Copy(inpdata, 0, ibuffer, inpdata.Length);
-                 Marshal.Copy(extdata, 0, ibuffer2, extdata.Length);
+                 Marshal.Copy(extdata, 0, extbuffer, extdata.Length);
                  try
                  {
                      ret = ANEXP.XLANL_ProcessData(Handle, timestamp,
                      ibuffer, inpdata.Length,
-                     ibuffer2, extdata.Length,
+                     extbuffer, extdata.Length,
                      IntPtr.Zero, 0, out outproc,
                      obuffer, out outsize);
 
@@ -401,7 +401,7 @@ namespace  RENTAVIA.CFM.Analyzers
                  finally
                  {
                      Marshal.FreeHGlobal(ibuffer);
-                     Marshal.FreeHGlobal(ibuffer2);
+                     Marshal.FreeHGlobal(extbuffer);
                      Marshal.FreeHGlobal(obuffer);
                  }
              }
