@@ -40,7 +40,7 @@ namespace CfmServer.Storage
         private double compressionTreshold;
         private DateTime currentStreamStart;
         private TimeSpan currentStreamDuration;
-        private TimeSpan preriodSinceLastCommit;
+        private TimeSpan periodSinceLastCommit;
         private CfmStudyInfo studyInfo;
 
 
@@ -105,7 +105,7 @@ namespace CfmServer.Storage
 
                 currentStreamStart = frameTime;
                 currentStreamDuration = new TimeSpan(0);
-                preriodSinceLastCommit = new TimeSpan(0);
+                periodSinceLastCommit = new TimeSpan(0);
             }
 
             // Write a frame data to binary writer
@@ -113,7 +113,7 @@ namespace CfmServer.Storage
 
             // Add incoming frame duration to current one
             currentStreamDuration += dataStream.BufferInterval;
-            preriodSinceLastCommit += dataStream.BufferInterval;
+            periodSinceLastCommit += dataStream.BufferInterval;
 
             // A file is closed once the summed frame intervals reach 600 seconds. For example, 60
             // frames of 10 seconds close the file after the 60th frame. The frame that crosses the
@@ -124,10 +124,10 @@ namespace CfmServer.Storage
                 Close();
                 fileClosed = true;
             }
-            else if (preriodSinceLastCommit.TotalSeconds > COMMIT_INTERVAL_SEC)
+            else if (periodSinceLastCommit.TotalSeconds > COMMIT_INTERVAL_SEC)
             {
                 binaryWriter.Flush();
-                preriodSinceLastCommit = new TimeSpan(0);
+                periodSinceLastCommit = new TimeSpan(0);
                 fileClosed = true;
             }
 
