@@ -60,7 +60,7 @@ namespace CfmServer.Signal
 
             this.processor = new CfmProcessorServerSide(this.laplacianPreprocessor, messageCulture);
 
-            this.dataevents = (ICfmDataPathEvents)this.processor;
+            this.dataevents = this.processor;
 
             this.dataevents.SamplingDataStarted += new EventHandler<CfmEventArgsSamplingStarted>(ProcessorEvents_SamplingDataStarted);
             this.dataevents.SamplingDataArrived += new EventHandler<CfmEventArgsDataFrame>(ProcessorEvents_SamplingDataArrived);
