@@ -77,9 +77,7 @@ internal class CfmDrivePinger {
         /// </summary>
         public static bool PingDirectory(string locationPath) {
             ulong freeBytesAvailable, totalNumberOfBytes, totalNumberOfFreeBytes;
-            bool success = CfmFileSystemUtilities.GetDiskFreeSpaceEx(locationPath, out freeBytesAvailable, out totalNumberOfBytes, out totalNumberOfFreeBytes);
-
-            return success;
+            return CfmFileSystemUtilities.GetDiskFreeSpaceEx(locationPath, out freeBytesAvailable, out totalNumberOfBytes, out totalNumberOfFreeBytes);
         }
         #endregion
 
