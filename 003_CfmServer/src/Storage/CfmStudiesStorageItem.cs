@@ -304,7 +304,7 @@ namespace CfmServer.Storage
             List<string> failedCalls = new List<string>();
 
             /*
-             * SW300-246: An ordinal number is inserted into the data blocks. A uint is perfectly enough,
+             * An ordinal number is inserted into the data blocks. A uint is perfectly enough,
              * wrapping around is unlikely. Should it happen, it is alright to use a non-ordinal wrap around
              * value in this identifier, so there is no further check for the case.
              */
