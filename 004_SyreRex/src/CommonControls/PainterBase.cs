@@ -170,7 +170,7 @@ namespace SyreRex.CommonControls
                 return;
             // The container isolates the smoothing mode and clip set below, and EndContainer
             // restores the caller's graphics state.
-            GraphicsContainer cnter = graphics.BeginContainer();
+            GraphicsContainer container = graphics.BeginContainer();
             graphics.SmoothingMode = SmoothingMode.AntiAlias;
             // The order is fixed: background first, then border, then foreground on top.
             if ((PaintFlag & PaintFlags.Background) == PaintFlags.Background)
@@ -188,7 +188,7 @@ namespace SyreRex.CommonControls
                 PaintForeground(graphics);
                 graphics.ResetClip();
             }
-            graphics.EndContainer(cnter);
+            graphics.EndContainer(container);
         }
 
         /// <summary>
@@ -226,8 +226,8 @@ namespace SyreRex.CommonControls
         {
             // This is a weighted grey level of the colour. The weights sum to 1, so the result
             // stays within 0..255; pure red gives 76.
-            int level1 = (int)((color.R * 0.3) + (color.G * 0.6) + (color.B * 0.1));
-            return Color.FromArgb((((desaturateLevel - level1) * -65793) - 1));   
+            int greyLevel = (int)((color.R * 0.3) + (color.G * 0.6) + (color.B * 0.1));
+            return Color.FromArgb((((desaturateLevel - greyLevel) * -65793) - 1));   
         }
 
         /// <summary>
@@ -334,7 +334,7 @@ namespace SyreRex.CommonControls
         {
             if (graphics == null)
                 throw new ArgumentNullException();
-            using (Pen penLigh = new Pen(AlphaColor(penColor, alpha), penWidth))
+            using (Pen pen = new Pen(AlphaColor(penColor, alpha), penWidth))
             {
                 int x1 = pt1.X;
                 int y1 = pt1.Y;
@@ -342,7 +342,7 @@ namespace SyreRex.CommonControls
                 int y2 = pt2.Y;
                 for ( int i = 0 ; i < count ; ++i )
                 {
-                    graphics.DrawLine(penLigh, new Point(x1, y1), new Point(x2, y2));
+                    graphics.DrawLine(pen, new Point(x1, y1), new Point(x2, y2));
                     x1 += pitchX;
                     y1 += pitchY;
                     x2 += pitchX;
@@ -355,9 +355,9 @@ namespace SyreRex.CommonControls
         {
             if (graphics == null || path == null) 
                 throw new ArgumentNullException();
-            using (Brush lBrouhLight = new SolidBrush(AlphaColor(fillColor, alpha)))
+            using (Brush brush = new SolidBrush(AlphaColor(fillColor, alpha)))
             {
-                graphics.FillPath(lBrouhLight, path);
+                graphics.FillPath(brush, path);
             }
         }
 
@@ -621,12 +621,12 @@ namespace SyreRex.CommonControls
             float scaleX = layoutSize.Width / size.Width;
             float scaleY = layoutSize.Height / size.Height;
             float scaleToConform = scaleY < scaleX ? scaleY : scaleX;
-            float cachedFontSize = baseFont.Size * scaleToConform;
-            if (cachedFontSize < minFontSize)
-                cachedFontSize = minFontSize;
-            else if (cachedFontSize > maxFontSize)
-                cachedFontSize = maxFontSize;
-            return cachedFontSize;
+            float fontSize = baseFont.Size * scaleToConform;
+            if (fontSize < minFontSize)
+                fontSize = minFontSize;
+            else if (fontSize > maxFontSize)
+                fontSize = maxFontSize;
+            return fontSize;
         }
 
         #endregion

@@ -119,10 +119,10 @@ namespace SyreRex.CommonControls {
 			if (offsetY + this.imageBounds.Height > this.Image.Height) {
 				offsetY = this.Image.Height - this.imageBounds.Height;
 			}
-			Rectangle destinationRect = new Rectangle(offsetX, offsetY, imageBounds.Width, imageBounds.Height);
+			Rectangle sourceRect = new Rectangle(offsetX, offsetY, imageBounds.Width, imageBounds.Height);
 
 			Graphics g = pe.Graphics;
-			g.DrawImage(this.Image, this.imageBounds, destinationRect, GraphicsUnit.Pixel);
+			g.DrawImage(this.Image, this.imageBounds, sourceRect, GraphicsUnit.Pixel);
 		}
 
 		/// <summary>

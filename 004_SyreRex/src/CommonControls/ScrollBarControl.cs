@@ -541,9 +541,9 @@ namespace SyreRex.CommonControls
             {
                 // Each button is square where it can be, but takes at most a quarter of the bar
                 // length so the track keeps room.
-                int scrollButtonWith = (int)(scrollAreaWithPadding.Width / 4.0);
+                int maxButtonWidth = (int)(scrollAreaWithPadding.Width / 4.0);
                 int scrollButtonHeadWidth = (int)Math.Min(scrollAreaWithPadding.Height,  // Height
-                                                         scrollButtonWith);              // Quarter total width
+                                                         maxButtonWidth);                // Quarter total width
                 int scrollButtonTailWidth = scrollButtonHeadWidth;
 
                 scrollButtonHead = new Rectangle(scrollAreaWithPadding.Left, scrollAreaWithPadding.Top, scrollButtonHeadWidth, scrollAreaWithPadding.Height);
@@ -583,12 +583,12 @@ namespace SyreRex.CommonControls
             else
             {
                 // Each button takes at most a quarter of the bar length so the track keeps room.
-                int weight = (int)(scrollAreaWithPadding.Height / 4.0);
-                int length = scrollAreaWithPadding.Width;
-                int butonLength = Math.Min(scrollAreaWithPadding.Width, weight);
+                int maxButtonLength = (int)(scrollAreaWithPadding.Height / 4.0);
+                int buttonWidth = scrollAreaWithPadding.Width;
+                int buttonLength = Math.Min(scrollAreaWithPadding.Width, maxButtonLength);
 
-                scrollButtonHead = new Rectangle(scrollAreaWithPadding.Left, scrollAreaWithPadding.Top, length, butonLength);
-                scrollButtonTail = new Rectangle(scrollAreaWithPadding.Left, scrollAreaWithPadding.Bottom - butonLength, length, butonLength);
+                scrollButtonHead = new Rectangle(scrollAreaWithPadding.Left, scrollAreaWithPadding.Top, buttonWidth, buttonLength);
+                scrollButtonTail = new Rectangle(scrollAreaWithPadding.Left, scrollAreaWithPadding.Bottom - buttonLength, buttonWidth, buttonLength);
 
                 trackArea = new Rectangle(scrollAreaWithPadding.Left,
                                          scrollButtonHead.Bottom + scrollButtonAndTrackPitch,

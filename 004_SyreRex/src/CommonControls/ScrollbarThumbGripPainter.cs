@@ -51,8 +51,8 @@ namespace SyreRex.CommonControls
 
             // Each stroke group is 5 pixels apart; with 4 strokes the span is 5 * 4 - 2 = 18
             // pixels across the thumb.
-            int thichness = 5;
-            int length = thichness * gripStrokeCount - gripStrokePitch;
+            int strokeGroupPitch = 5;
+            int length = strokeGroupPitch * gripStrokeCount - gripStrokePitch;
 
             int suggestedWidth, lineStartX, lineStartY;
             /* drawing horinzontal grip */
@@ -72,11 +72,11 @@ namespace SyreRex.CommonControls
 
                 // Three passes one pixel apart draw highlight, colour and shadow, giving each
                 // stroke a raised look; the order keeps the shadow on top at the far edge.
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, thichness, gripHightlightColor, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, strokeGroupPitch, gripHightlightColor, alpha, 1, gripStrokeCount);
                 lineStartY += 1;
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, thichness, fore, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, strokeGroupPitch, fore, alpha, 1, gripStrokeCount);
                 lineStartY += 1;
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, thichness, gripShadowColor, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, strokeGroupPitch, gripShadowColor, alpha, 1, gripStrokeCount);
             }
             /* drawing vertical grip */
             else
@@ -93,11 +93,11 @@ namespace SyreRex.CommonControls
 
                 // Vertical mirror of the horizontal case: lines run down and the offset steps
                 // along X.
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), thichness, 0, gripHightlightColor, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), strokeGroupPitch, 0, gripHightlightColor, alpha, 1, gripStrokeCount);
                 lineStartX += 1;
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), thichness, 0, fore, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), strokeGroupPitch, 0, fore, alpha, 1, gripStrokeCount);
                 lineStartX += 1;
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), thichness, 0, gripShadowColor, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), strokeGroupPitch, 0, gripShadowColor, alpha, 1, gripStrokeCount);
             }
         }
     }

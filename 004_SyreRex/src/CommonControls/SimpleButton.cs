@@ -39,16 +39,16 @@ namespace SyreRex.CommonControls
 			{
 				return;
 			}
-			float height = 0f;
+			float verticalFillingFactor = 0f;
 			if (Text.Contains("\n"))
 			{
-				height = multipleLineFillingFactorV;
+				verticalFillingFactor = multipleLineFillingFactorV;
 			}
 			else
 			{
-				height = singleLineFillingFactorV;
+				verticalFillingFactor = singleLineFillingFactorV;
 			}
-			myPainter.TextFillingFactor = new SizeF(myPainter.TextFillingFactor.Width, height);
+			myPainter.TextFillingFactor = new SizeF(myPainter.TextFillingFactor.Width, verticalFillingFactor);
 		}
 
 		protected float singleLineFillingFactorV = 0.45f;

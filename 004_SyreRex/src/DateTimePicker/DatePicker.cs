@@ -421,9 +421,9 @@ namespace SyreRex.DateTimePicker
             DayOfWeek weekdayOfFirstDayOfMonth = calendar.GetDayOfWeek(firstDayOfMonth);
 
             // get the offset to the first day of the month.
-            int lastDayOffset = this.GetIndexOfWeekday(weekdayOfFirstDayOfMonth);
+            int firstDayOffset = this.GetIndexOfWeekday(weekdayOfFirstDayOfMonth);
             int dayOffset;
-            for (dayOffset = 0; dayOffset < lastDayOffset; dayOffset++)
+            for (dayOffset = 0; dayOffset < firstDayOffset; dayOffset++)
             {
                 this.dayButtonList[dayOffset].Text = "";
                 this.dayButtonList[dayOffset].Tag = null;
@@ -437,16 +437,16 @@ namespace SyreRex.DateTimePicker
             {
                 // A lone "d" is the short-date standard pattern. The "%" prefix makes it the
                 // custom day-of-month specifier.
-                this.dayButtonList[lastDayOffset + i].Text = firstDayOfMonth.ToString("%d", this.currentCulture.DateTimeFormat); 
+                this.dayButtonList[firstDayOffset + i].Text = firstDayOfMonth.ToString("%d", this.currentCulture.DateTimeFormat); 
                 // The Tag holds that day's date at midnight. A null Tag marks an empty cell, which
                 // buttonDay_Click ignores and the highlight pass treats as not current.
-                this.dayButtonList[lastDayOffset + i].Tag = firstDayOfMonth; 
-                this.dayButtonList[lastDayOffset + i].Visible = true;
+                this.dayButtonList[firstDayOffset + i].Tag = firstDayOfMonth; 
+                this.dayButtonList[firstDayOffset + i].Visible = true;
                 firstDayOfMonth = calendar.AddDays(firstDayOfMonth, 1);
             }
 
             // clear the rest of the buttons
-            for (int i = lastDayOffset + daysInMonth; i < this.dayButtonList.Count; ++i)
+            for (int i = firstDayOffset + daysInMonth; i < this.dayButtonList.Count; ++i)
             {
                 this.dayButtonList[i].Text = "";
                 this.dayButtonList[i].Tag = null;

@@ -75,13 +75,13 @@ namespace SyreRex.DateTimePicker
             // Width is split into ColumnCount-1 equal parts. Column 0 gets the remainder. For
             // Width 100 and 8 columns, each is 14 and column 0 is 2.
             int columnWidthEach = Width / columnGridLineCount;
-            int columnWidthTheLast = Width - columnGridLineCount * columnWidthEach;
+            int remainder = Width - columnGridLineCount * columnWidthEach;
             for (int i = 0; i < ColumnCount; i++)
             {
                 if (i == 0)
                 {
                     ColumnStyles[i].SizeType = System.Windows.Forms.SizeType.Absolute;
-                    ColumnStyles[i].Width = columnWidthTheLast;
+                    ColumnStyles[i].Width = remainder;
                 }
                 else
                 {
@@ -97,13 +97,13 @@ namespace SyreRex.DateTimePicker
                 return;
             }
             int rowHeightEach = Height / rowGridLineCount;
-            columnWidthTheLast = Height - rowGridLineCount * rowHeightEach;
+            remainder = Height - rowGridLineCount * rowHeightEach;
             for (int i = 0; i < RowCount; i++)
             {
                 if (i == 1)
                 {
                     RowStyles[i].SizeType = System.Windows.Forms.SizeType.Absolute;
-                    RowStyles[i].Height = columnWidthTheLast;
+                    RowStyles[i].Height = remainder;
                 }
                 else
                 {

@@ -430,13 +430,13 @@ namespace SyreRex.Keyboard
         private void ResizeControl()
         {
             // Margins are reset only when the height changes, since only the height feeds them.
-            int previousButtonHeight = externalLayout.Height;
+            int previousLayoutHeight = externalLayout.Height;
 
             // Size the ourter panel first to fit exactly into the borders 
             ResizeOuterPanel();
 
             // If the panel ended up with a different size, then set the key margins again
-            if (externalLayout.Height != previousButtonHeight)
+            if (externalLayout.Height != previousLayoutHeight)
             {
                 // Integer division over the 6 rows comes first. For example, height 229 gives 38,
                 // then marginH = (int)(4.75 + 0.5) = 5 and marginV = (int)(3.17 + 0.5) = 3.
