@@ -121,8 +121,7 @@ namespace SyreRex.CommonControls {
 			}
 			Rectangle sourceRect = new Rectangle(offsetX, offsetY, imageBounds.Width, imageBounds.Height);
 
-			Graphics g = pe.Graphics;
-			g.DrawImage(this.Image, this.imageBounds, sourceRect, GraphicsUnit.Pixel);
+			pe.Graphics.DrawImage(this.Image, this.imageBounds, sourceRect, GraphicsUnit.Pixel);
 		}
 
 		/// <summary>

@@ -156,9 +156,7 @@ namespace SyreRex.CommonControls
 		protected override void OnBackColorChanged()
 		{
 			base.OnBackColorChanged();
-			Color color;
-			color = GetBackColorHighlight(BackColor);
-			BackBackColorHighlight = color;
+			BackBackColorHighlight = GetBackColorHighlight(BackColor);
 			// The pressed colour keeps hue and saturation and takes 65% of the back colour's
 			// brightness.
 			BackPressedColor = ColorSpaceConverter.HsbToRgb(BackColor.GetHue(),

@@ -529,10 +529,9 @@ namespace SyreRex.DateTimePicker
         private void ModifySelectedDate(DateTime newDate)
         {
             //This patch need for fix 'event call on clicking the time dates'
-            DateTime oldDate = newDate;
-            // oldDate is the new value, so this compares the new date with the stored selection.
+            // This compares the new date with the stored selection.
             // The event fires only when the selection was null or differs.
-            if (this.selectedDate == null || oldDate != this.selectedDate.GetValueOrDefault())
+            if (this.selectedDate == null || newDate != this.selectedDate.GetValueOrDefault())
             {
                 this.selectedDate = newDate;
                 this.OnSelectedDateChanged(this, new DatePickerEventArgs(newDate));
