@@ -236,7 +236,7 @@ namespace SyreRex.DateTimePicker
             }
             set
             {
-                //Patch for issue/use case: Set the selected date to null
+                // DateTime.MinValue clears the selection, as null does.
                 if (value != null && value == DateTime.MinValue)
                 {
                     value = null;
@@ -528,7 +528,6 @@ namespace SyreRex.DateTimePicker
 
         private void ModifySelectedDate(DateTime newDate)
         {
-            //This patch need for fix 'event call on clicking the time dates'
             // This compares the new date with the stored selection.
             // The event fires only when the selection was null or differs.
             if (this.selectedDate == null || newDate != this.selectedDate.GetValueOrDefault())
