@@ -27,9 +27,9 @@ namespace SyreRex.CommonControls
 			{
 				brightness = 1f;
 			}
-			int hueValue = (int)(hue * 240f / 360f);
-			int saturationValue = (int)(saturation * 240f);
-			int brightnessValue = (int)(brightness * 240f);
+			int hueValue = (int)(hue * HLSMAX / 360f);
+			int saturationValue = (int)(saturation * HLSMAX);
+			int brightnessValue = (int)(brightness * HLSMAX);
 			return ColorSpaceConverter.HsbToRgb(hueValue, saturationValue, brightnessValue);
 		}
 
@@ -39,17 +39,17 @@ namespace SyreRex.CommonControls
 			{
 				return Color.Empty;
 			}
-			if (hue > 240)
+			if (hue > HLSMAX)
 			{
-				hue = 240;
+				hue = HLSMAX;
 			}
-			if (saturation > 240)
+			if (saturation > HLSMAX)
 			{
-				saturation = 240;
+				saturation = HLSMAX;
 			}
-			if (brightness > 240)
+			if (brightness > HLSMAX)
 			{
-				brightness = 240;
+				brightness = HLSMAX;
 			}
 			int red;
 			int green;
@@ -58,7 +58,7 @@ namespace SyreRex.CommonControls
 			// 120*255/240 = 127.
 			if (saturation == 0)
 			{
-				int gray = brightness * 255 / 240;
+				int gray = brightness * RGBMAX / HLSMAX;
 				blue = gray;
 				green = gray;
 				red = gray;
@@ -70,18 +70,18 @@ namespace SyreRex.CommonControls
 				{
 					// The +120 and +20 terms round the integer divisions to the nearest value
 					// instead of truncating.
-					magic2 = (brightness * (240 + saturation) + 120) / 240;
+					magic2 = (brightness * (HLSMAX + saturation) + 120) / HLSMAX;
 				}
 				else
 				{
-					magic2 = brightness + saturation - (brightness * saturation + 120) / 240;
+					magic2 = brightness + saturation - (brightness * saturation + 120) / HLSMAX;
 				}
 				int magic1 = 2 * brightness - magic2;
 				// Red, green and blue sample the hue a third of the circle apart (80 of 240), with
 				// green at the hue itself.
-				red = (ColorSpaceConverter.HueToRGB(magic1, magic2, hue + 80) * 255 + 120) / 240;
-				green = (ColorSpaceConverter.HueToRGB(magic1, magic2, hue) * 255 + 120) / 240;
-				blue = (ColorSpaceConverter.HueToRGB(magic1, magic2, hue - 80) * 255 + 120) / 240;
+				red = (ColorSpaceConverter.HueToRGB(magic1, magic2, hue + 80) * RGBMAX + 120) / HLSMAX;
+				green = (ColorSpaceConverter.HueToRGB(magic1, magic2, hue) * RGBMAX + 120) / HLSMAX;
+				blue = (ColorSpaceConverter.HueToRGB(magic1, magic2, hue - 80) * RGBMAX + 120) / HLSMAX;
 			}
 			return Color.FromArgb(red, green, blue);
 		}
@@ -94,11 +94,11 @@ namespace SyreRex.CommonControls
 		{
 			if (hue < 0)
 			{
-				hue += 240;
+				hue += HLSMAX;
 			}
-			if (hue > 240)
+			if (hue > HLSMAX)
 			{
-				hue -= 240;
+				hue -= HLSMAX;
 			}
 			if (hue < 40)
 			{

@@ -72,11 +72,11 @@ namespace SyreRex.CommonControls
 
                 // Three passes one pixel apart draw highlight, colour and shadow, giving each
                 // stroke a raised look; the order keeps the shadow on top at the far edge.
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, strokeGroupPitch, gripHightlightColor, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, strokeGroupPitch, gripHightlightColor, alpha, gripStrokePixels, gripStrokeCount);
                 lineStartY += 1;
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, strokeGroupPitch, fore, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, strokeGroupPitch, fore, alpha, gripStrokePixels, gripStrokeCount);
                 lineStartY += 1;
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, strokeGroupPitch, gripShadowColor, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX + suggestedWidth, lineStartY), 0, strokeGroupPitch, gripShadowColor, alpha, gripStrokePixels, gripStrokeCount);
             }
             /* drawing vertical grip */
             else
@@ -93,11 +93,11 @@ namespace SyreRex.CommonControls
 
                 // Vertical mirror of the horizontal case: lines run down and the offset steps
                 // along X.
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), strokeGroupPitch, 0, gripHightlightColor, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), strokeGroupPitch, 0, gripHightlightColor, alpha, gripStrokePixels, gripStrokeCount);
                 lineStartX += 1;
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), strokeGroupPitch, 0, fore, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), strokeGroupPitch, 0, fore, alpha, gripStrokePixels, gripStrokeCount);
                 lineStartX += 1;
-                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), strokeGroupPitch, 0, gripShadowColor, alpha, 1, gripStrokeCount);
+                PainterBase.DrawParalelLines(graphics, new Point(lineStartX, lineStartY), new Point(lineStartX, lineStartY + suggestedWidth), strokeGroupPitch, 0, gripShadowColor, alpha, gripStrokePixels, gripStrokeCount);
             }
         }
     }

@@ -104,8 +104,8 @@ namespace SyreRex.Keyboard
             { Keys.Back, 0x0E },
             { Keys.Space, 0x39 },
             { Keys.Capital, 0x3A },
-            { Keys.Shift, 0x2A },
-            { Keys.Alt, 0xE038 },
+            { Keys.Shift, ShiftScanCode },
+            { Keys.Alt, AltGrScanCode },
             { Keys.Delete, 0xE053 },
             { Keys.Left, 0xE04B },
             { Keys.Right, 0xE04D },
@@ -118,7 +118,7 @@ namespace SyreRex.Keyboard
 
             { Keys.Tab, 0x0F },
             { Keys.Return, 0x1C },
-            { Keys.Control, 0x1D },
+            { Keys.Control, ControlScanCode },
         };
 
         public AnyKey()
