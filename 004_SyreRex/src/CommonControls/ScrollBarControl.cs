@@ -542,8 +542,8 @@ namespace SyreRex.CommonControls
                 // Each button is square where it can be, but takes at most a quarter of the bar
                 // length so the track keeps room.
                 int maxButtonWidth = (int)(scrollAreaWithPadding.Width / 4.0);
-                int scrollButtonHeadWidth = (int)Math.Min(scrollAreaWithPadding.Height,  // Height
-                                                         maxButtonWidth);                // Quarter total width
+                int scrollButtonHeadWidth = Math.Min(scrollAreaWithPadding.Height,  // Height
+                                                    maxButtonWidth);                // Quarter total width
                 int scrollButtonTailWidth = scrollButtonHeadWidth;
 
                 scrollButtonHead = new Rectangle(scrollAreaWithPadding.Left, scrollAreaWithPadding.Top, scrollButtonHeadWidth, scrollAreaWithPadding.Height);
