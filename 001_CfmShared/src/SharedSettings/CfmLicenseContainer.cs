@@ -1,132 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
+using System.IO;
 
 namespace CfmShared.SharedSettings
 {
-    #region CfmLicenseItem class
+    using CfmShared.Environment;
 
-    /// <summary>
-    /// One license entry of four strings. It round-trips through a License element whose attribute
-    /// names match the field names.
-    /// </summary>
-    public class CfmLicenseItem
+    public class CfmLicenseContainer
     {
-        protected string featureCode;
-        protected string serialNumber = string.Empty;
-        protected string activationCode = string.Empty;
-        protected string corporateIdentity = string.Empty;
+        #region Fields (4)
 
         /// <summary>
-        /// The other three fields start as empty strings.
+        /// The file name is joined to CfmPathEnvironment.CfmLicensesFilePath by Load, Save and
+        /// DeleteAllLicenses, so all three always work on the same file.
         /// </summary>
-        public CfmLicenseItem(string featureCode)
-        {
-            this.featureCode = featureCode;
-            serialNumber = "";
-            activationCode = "";
-            corporateIdentity = "";
+        const string licenseFileName="CfmLicenses.xml";
+        List<CfmLicenseItem> items = new List<CfmLicenseItem>();
+
+        XmlDocument licenseRepresentation;
+        bool isModified;
+
+        #endregion Fields
+
+        #region Constructors (1)
+
+        public CfmLicenseContainer()
+        { }
+
+        #endregion Constructors
+
+        #region Events (1)
+
+        public event EventHandler ModifiedChanged;
+
+        #endregion Events
+
+        #region Properties (2)
+
+        public bool HasLicenses {
+            get { return items.Count > 0; }
         }
-
-        /// <summary>
-        /// All four attributes must be present on the node. A missing one throws
-        /// NullReferenceException when its Value is read.
-        /// </summary>
-        public CfmLicenseItem(XmlNode licenseNode)
+        public bool IsModified
         {
-            AssignDataFromNode(licenseNode);
-        }
-
-        public string FeatureCode
-        {
-            get { return featureCode; }
-            set { featureCode = value; }
-        }
-
-        public string SerialNumber
-        {
-            get { return serialNumber; }
-            set { serialNumber = value; }
-        }
-
-        public string ActivationCode
-        {
-            get { return activationCode; }
-            set { activationCode = value; }
-        }
-
-        public string CorporateIdentity
-        {
-            get { return corporateIdentity; }
-            set { corporateIdentity = value; }
-        }
-
-        public override string ToString()
-        {
-            // Fields joined by "/", e.g. "F1/S2/A3/C4".
-            return featureCode + "/" + serialNumber + "/" + activationCode + "/" + corporateIdentity;
-        }
-
-        /// <summary>
-        /// The element is created in destination but not attached to it. The caller must append it.
-        /// </summary>
-        internal XmlNode GetXmlRepresentation(XmlDocument destination)
-        {
-            XmlNode licenseNode = destination.CreateElement("License");
-            licenseNode.Attributes.Append(destination.CreateAttribute("featureCode"));
-            licenseNode.Attributes["featureCode"].Value = featureCode;
-            licenseNode.Attributes.Append(destination.CreateAttribute("serialNumber"));
-            licenseNode.Attributes["serialNumber"].Value = serialNumber;
-            licenseNode.Attributes.Append(destination.CreateAttribute("activationCode"));
-            licenseNode.Attributes["activationCode"].Value = activationCode;
-            licenseNode.Attributes.Append(destination.CreateAttribute("corporateIdentity"));
-            licenseNode.Attributes["corporateIdentity"].Value = corporateIdentity;
-            return licenseNode;
-        }
-
-        protected void AssignDataFromNode(XmlNode licenseNode)
-        {
-            featureCode = licenseNode.Attributes["featureCode"].Value;
-            serialNumber = licenseNode.Attributes["serialNumber"].Value;
-            activationCode = licenseNode.Attributes["activationCode"].Value;
-            corporateIdentity = licenseNode.Attributes["corporateIdentity"].Value;
-        }
-    }
-
-    #endregion
-
-    /// <summary>
-    /// Process-wide access to one license container, loaded once when this class is first used.
-    /// </summary>
-    public class CfmLicenses
-    {
-        static CfmLicenseContainer licenses;
-
-        static CfmLicenses()
-        {
-            // An exception from Load surfaces as TypeInitializationException, and the class stays
-            // unusable for the rest of the process.
-            licenses = new CfmLicenseContainer();
-            if (licenses != null)
+            get { return isModified; }
+            // Every assignment raises ModifiedChanged, even when the value does not change. Load,
+            // Save and DeleteAllLicenses therefore notify listeners each time they run.
+            set
             {
-                licenses.Load();
+                isModified = value;
+                EventHandler evt = ModifiedChanged;
+                if (evt != null)
+                    evt(this, EventArgs.Empty);
             }
         }
 
-        public static CfmLicenseContainer GetLicenses()
+        #endregion Properties
+
+        #region Methods (10)
+
+        // Public Methods (7) 
+
+        public void AddLicense(string featureCode, string serialNumber, string activationCode, string corporateIdentity)
         {
-            return licenses;
+            CfmLicenseItem newLicense = new CfmLicenseItem(featureCode);
+            newLicense.SerialNumber = serialNumber;
+            newLicense.ActivationCode = activationCode;
+            newLicense.CorporateIdentity = corporateIdentity;
+            //safety first
+            foreach(CfmLicenseItem it in items){
+                if (it.FeatureCode == featureCode){
+                    items.Remove(it);
+                    break;
+                }
+            }
+            items.Add(newLicense);
+            IsModified = true;
         }
 
         /// <summary>
-        /// Returns whatever the shared container returns for this feature code.
+        /// Returns true and marks the container modified only when at least one of the four values
+        /// differs. The item is updated in place.
         /// </summary>
-        public static CfmLicenseItem GetLicense(string featureCode)
+        public bool CacheValues(CfmLicenseItem item, string featureCode, string serialNumber, string activationCode, string corporateIdentity)
         {
-            CfmLicenseItem item = null;
-            if (licenses != null)
+            bool retValue=false;
+            if ((item.FeatureCode != featureCode)
+                || (item.SerialNumber != serialNumber)
+                || (item.ActivationCode != activationCode)
+                || (item.CorporateIdentity != corporateIdentity))
             {
-                item = licenses.GetLicense(featureCode);
+                retValue = true;
+                item.FeatureCode = featureCode;
+                item.SerialNumber = serialNumber;
+                item.ActivationCode = activationCode;
+                item.CorporateIdentity = corporateIdentity;
+                IsModified = true;
             }
-            return item;
+            return retValue;
         }
+
+        /// <summary>
+        /// Deletes all licenses from the license file.
+        /// </summary>
+        public void DeleteAllLicenses()
+        {
+            // The file is deleted at once, not on the next Save. Memory and disk are both empty
+            // afterwards, so the container counts as unmodified.
+            string cfmLicenseFilename = Path.Combine(CfmPathEnvironment.CfmLicensesFilePath, licenseFileName);
+            if (File.Exists(cfmLicenseFilename))
+            {
+                File.Delete(cfmLicenseFilename);
+            }
+            items.Clear();
+            IsModified = false;
+        }
+
+        /// <summary>
+        /// Returns null when no licence has this feature code.
+        /// </summary>
+        public CfmLicenseItem GetLicense(string featureCode)
+        {
+            CfmLicenseItem retValue = null;   
+            foreach (CfmLicenseItem it in items)
+            {
+                if (it.FeatureCode == featureCode)
+                {
+                    retValue = it;
+                    break;
+                }
+            }
+            return retValue;
+        }
+
+        /// <summary>
+        /// Loads a CfmLicenses file into the LicenseRepresentation object.
+        /// If there is no file, or it fails to load it stays empty. Changed Properties happen.
+        /// </summary>
+        public void Load()
+        {
+            // Cleared first so a missing or unreadable file leaves the container empty.
+            items.Clear();
+            
+            string filename = Path.Combine(CfmPathEnvironment.CfmLicensesFilePath, licenseFileName);
+            if (File.Exists(filename))
+            {
+                licenseRepresentation = new XmlDocument();
+                // With no resolver, loading never fetches external DTDs or entities.
+                licenseRepresentation.XmlResolver = null;
+                try
+                {
+                    licenseRepresentation.Load(filename);
+                    // Only License elements directly under the CfmLicenses root are read. This
+                    // matches the layout BuildXmlRepresentation writes.
+                    XmlNodeList licenseElements = licenseRepresentation.SelectNodes("CfmLicenses/License");
+                    CfmLicenseItem item;
+                    foreach (XmlNode licenseElement in licenseElements)
+                    {
+                        item = new CfmLicenseItem(licenseElement);
+                        items.Add(item);
+                    }
+                }
+                catch
+                {
+                    licenseRepresentation = null;
+                }
+            }
+
+            IsModified = false;
+        }
+
+        public void RemoveLicense(CfmLicenseItem cfmLicenseItem)
+        {
+            items.Remove(cfmLicenseItem);
+            IsModified = true;
+        }
+
+        public void Save()
+        {
+            // The whole file is rebuilt from the items list and overwritten, so XML content other
+            // than the licences does not survive a Save.
+            licenseRepresentation = BuildXmlRepresentation();
+            StoreRepresentation(licenseRepresentation);
+            IsModified = false;
+        }
+
+        // Private Methods (3) 
+
+        /// <summary>
+        /// Creates a xml representation of the license container.
+        /// </summary>
+        private XmlDocument BuildXmlRepresentation()
+        {
+            XmlDocument licenseRepresentation = new XmlDocument();
+            licenseRepresentation.LoadXml("<CfmLicenses/>");
+            foreach (CfmLicenseItem item in items)
+            {
+                XmlNode value = item.GetXmlRepresentation(licenseRepresentation);
+                licenseRepresentation.DocumentElement.AppendChild(value);
+            }
+            return licenseRepresentation;
+        }
+
+        /// <summary>
+        /// Stores the license representation into a file.
+        /// </summary>
+        private static void StoreRepresentation(XmlDocument toSave)
+        {
+            string filename = Path.Combine(CfmPathEnvironment.CfmLicensesFilePath, licenseFileName);
+            string parentFolder = Path.GetDirectoryName(filename);
+            // XmlDocument.Save does not create missing folders.
+            if (!Directory.Exists(parentFolder))
+            {
+                Directory.CreateDirectory(parentFolder);
+            }
+            toSave.Save(filename);
+        }
+
+        /// <summary>
+        /// Modificiation function.
+        /// sets a flag for every change and calls the event.
+        /// </summary>
+        private void UpdateNotifier()
+        {
+            IsModified = true;
+        }
+        #endregion Methods
     }
 }
