@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CfmTests
 {
-    // The analyzer wrapper (002) as 001's processing units call it, through the native stand-in
+    // The analyzer wrapper as CfmShared's processing units call it, through the native stand-in
     // stubs/analyzers.
     public class AnalyzerTests
     {

@@ -15,7 +15,7 @@ using Xunit;
 namespace CfmTests
 {
     /// <summary>
-    /// 003_CfmServer, ICfmLocation: a client on localhost against the server as Main starts it.
+    /// CfmServer, ICfmLocation: a client on localhost against the server as Main starts it.
     /// </summary>
     [Collection("CfmShared machine-wide files")]
     public class ServerLocationTests : IClassFixture<ServerLocationTests.Server>, IDisposable

@@ -12,7 +12,7 @@ using CfmServer;
 namespace CfmTests
 {
     /// <summary>
-    /// 003_CfmServer, ICfmStudy: clients on localhost against the server as Main starts it.
+    /// CfmServer, ICfmStudy: clients on localhost against the server as Main starts it.
     /// </summary>
     [Collection("CfmShared machine-wide files")]
     public class ServerStudyTests : IClassFixture<ServerStudyTests.Server>, IDisposable

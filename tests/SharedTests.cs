@@ -17,7 +17,7 @@ using Xunit;
 namespace CfmTests
 {
     /// <summary>
-    /// 001_CfmShared: settings, licences, locations, user rights, montage, formatting, and the rules
+    /// CfmShared: settings, licences, locations, user rights, montage, formatting, and the rules
     /// under them. The licence, user rights and service files live in the machine-wide folder the
     /// library names; these tests put back what they find there.
     /// </summary>

@@ -1,6 +1,6 @@
 // Stand-in for the histograms of the maker's RENTAVIA.Utilities assembly
 // (RENTAVIA.Utilities.Histogram.OlyCFMHistogram and OlyIMPHistogram), written from their callers
-// in 001_CfmShared. Each counts one 15-s slice of a channel's samples into HistogramSize buckets
+// in CfmShared. Each counts one 15-s slice of a channel's samples into HistogramSize buckets
 // spanning the value range its stream declares (CfmStreamCfm: -0.002..+0.002 V, CfmStreamImpedance:
 // 0..25000 ohm), and turns the buckets into one grey byte each, from GreyscaleMin to 255.
 using System;

@@ -1,5 +1,5 @@
 /* Stand-in for RENTAVIA.CFM.Analyzers.dll, the maker's native signal-analysis library imported by
- * 002_RENTAVIACFMAnalyzers/src/IAnalyzer.cs (class ANEXP), which can't be had. Built by make into
+ * RENTAVIA.CFM.Analyzers/src/IAnalyzer.cs (class ANEXP), which can't be had. Built by make into
  * libRENTAVIA.CFM.Analyzers.so, a name Mono probes for that DllImport. Only the four imported
  * exports, with the signatures and packed layouts of XlanExpAPI.cs. The CFM analyzer turns 200 Hz
  * EEG into the 100 Hz amplitude trace (larger absolute value of each sample pair); the IBI, NSZ

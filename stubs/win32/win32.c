@@ -1,5 +1,5 @@
 /*
- * win32 stand-in: the few user32 and kernel32 functions that 004_SyreRex calls, for Linux/Mono.
+ * win32 stand-in: the few user32 and kernel32 functions that SyreRex calls, for Linux/Mono.
  * It replaces Windows' user32.dll and kernel32.dll (mapped in SyreRex.dll.config).
  * - SendInput turns keyboard inputs into real key events on the X display through XTest: a scan
  *   code becomes X keycode scan + 8 (the extended keys the keyboard sends through a small table),
