@@ -39,13 +39,13 @@ namespace CfmShared.Data
 
 			string compressionParametersSetName = this.CompressionParametersSettingsName;
 
+			CompressionParameters parameters = null;
 			if (compressionParametersSetName != null && 
-				!compressionParametersSet.ContainsKey(this.CompressionParametersSettingsName))
+				!compressionParametersSet.TryGetValue(compressionParametersSetName, out parameters))
 			{
-				compressionParametersSet.Add(compressionParametersSetName, CompressionParameters.FromSettings(this.CompressionParametersSettingsName));
+				parameters = CompressionParameters.FromSettings(this.CompressionParametersSettingsName);
+				compressionParametersSet.Add(compressionParametersSetName, parameters);
 			}
-
-			CompressionParameters parameters = compressionParametersSetName != null ? compressionParametersSet[compressionParametersSetName] : null;
 
 			if (parameters != null)
 			{
