@@ -98,16 +98,16 @@ namespace CfmShared.ProcessingUnits
 					// 3) Divide by the number of streams to get the average impedance in the frame
 					//
 					double[] impedanceSamples = impStream.GetInternalData<double>();
-					double averageImpedance = 0;
-					for(int j=0; j<impedanceSamples.Length; j++)
-					{
-						averageImpedance += impedanceSamples[j];
-					}
 					// An empty buffer would give 0/0, which is NaN, so it is skipped to keep NaN
 					// out of every later average for that slot.
 					if (impedanceSamples.Length == 0)
 					{
 						continue;
+					}
+					double averageImpedance = 0;
+					for(int j=0; j<impedanceSamples.Length; j++)
+					{
+						averageImpedance += impedanceSamples[j];
 					}
 					averageImpedance /= impedanceSamples.Length;
 					// This is an exponential average with weight one half, not a true mean. For
