@@ -291,7 +291,7 @@ namespace CfmServer.Storage
 
             foreach (string failedCall in failedCalls)
             {
-                // The key may already be gone if an async completion removed it first.
+                // The key may already be gone: the reader unregistered, or failed more than once.
                 if (readerClientCallbacks.ContainsKey(failedCall))
                 {
                     readerClientCallbacks.Remove(failedCall);
