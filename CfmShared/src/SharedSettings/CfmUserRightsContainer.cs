@@ -536,18 +536,18 @@ namespace CfmShared.SharedSettings
 
 		private static void BuildPageSubmenu(TreeNode pageNode, Control multiPanePage, bool defaultEnabled)
 		{
-			Control trg;
+			Control target;
 			if (multiPanePage.Controls.Count == 1) //one panel
 			{
-				trg = multiPanePage.Controls[0];
+				target = multiPanePage.Controls[0];
 			}
 			else // MultiPanel control?
 			{
-				trg = multiPanePage;
+				target = multiPanePage;
 			}
 			var tmpList = new List<ICfmUserRightsParticipant>();
 			// Get all the pages processes (including the left ones), stored in tags
-			foreach (Control ctrl in trg.Controls)
+			foreach (Control ctrl in target.Controls)
 			{
 				if (ctrl is ICfmUserRightsParticipant && ((ICfmUserRightsParticipant)ctrl).RightsDisplayOrder != -1)
 				{
@@ -571,18 +571,18 @@ namespace CfmShared.SharedSettings
 
 		private static void BuildPageSubmenu(string nodeType, TreeNode pageNode, Control multiPanePage, XmlNode storedRights)
 		{
-			Control trg;
+			Control target;
 			if (multiPanePage.Controls.Count == 1) //one panel
 			{
-				trg = multiPanePage.Controls[0];
+				target = multiPanePage.Controls[0];
 			}
 			else // MultiPanel control?
 			{
-				trg = multiPanePage;
+				target = multiPanePage;
 			}
 			var tmpList = new List<ICfmUserRightsParticipant>();
 			// Get all the pages processes (including the left ones), stored in tags
-			foreach (Control ctrl in trg.Controls)
+			foreach (Control ctrl in target.Controls)
 			{
 				if (ctrl is ICfmUserRightsParticipant && ((ICfmUserRightsParticipant)ctrl).RightsDisplayOrder != -1)
 				{
