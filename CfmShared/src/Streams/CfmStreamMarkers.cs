@@ -129,7 +129,7 @@ namespace CfmShared.Streams
 			get
 			{
 				DateTime? markerCreationDateTime = this.MarkerData.CreationDateTime;
-				return markerCreationDateTime.HasValue ? this.MarkerData.CreationDateTime.Value : this.CreationDateTime;
+				return markerCreationDateTime.HasValue ? markerCreationDateTime.Value : this.CreationDateTime;
 			}
 		}
 
