@@ -288,6 +288,18 @@ namespace CfmTests
         }
 
         [Fact]
+        public void StoredStreamsRefuseTypesThatStreamDataDoesNotHold()
+        {
+            string file = Path.Combine(folder, "markers.dat");
+            var marker = new CfmStreamMarkers(new CfmTimeInterval(DateTime.UtcNow, TimeSpan.Zero), 0,
+                new CfmMarkerData("note", "", ECfmEventSource.Bedside, new Version(1, 0)));
+            using (BinaryWriter writer = CfmStream.PrepareForSavingData(file, marker))
+                marker.WriteData(writer);
+
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => CfmStream.FromFile(file, TimeSpan.Zero, true, false));
+        }
+
+        [Fact]
         public void SignalQualityRisesOnlyAfterTheHysteresisAndFallsAtOnce()
         {
             var alert = new CfmAlertItemSignalQuality(25, 30, 2);

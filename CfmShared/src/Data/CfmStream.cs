@@ -133,7 +133,7 @@ namespace CfmShared.Data
 			{
 				using (GZipStream zipStream = new GZipStream(headerMemoryStream, CompressionMode.Decompress))
 				{
-					BinaryFormatter formatter = new BinaryFormatter();
+					BinaryFormatter formatter = new BinaryFormatter { Binder = new CfmStreamSerializationBinder() };
 					streamInfo = (CfmStream)formatter.Deserialize(zipStream);
 				}
 			}

@@ -140,7 +140,7 @@ namespace CfmShared.Streams
 			byte[] data = binaryReader.ReadBytes(length);
 			using (var stream = new MemoryStream(data))
 			{
-                var binaryFormatter = new BinaryFormatter();
+                var binaryFormatter = new BinaryFormatter { Binder = new CfmStreamSerializationBinder() };
 				this.detectorDataList = (List<CfmDetectorIBIData>)binaryFormatter.Deserialize(stream);
 			}
 		}

@@ -163,7 +163,7 @@ namespace CfmShared.Streams
 			byte[] data = binaryReader.ReadBytes(length);
 			using (var stream = new MemoryStream(data))
 			{
-                var binaryFormatter = new BinaryFormatter();
+                var binaryFormatter = new BinaryFormatter { Binder = new CfmStreamSerializationBinder() };
                 this.CreationDateTime = (DateTime)binaryFormatter.Deserialize(stream);
 				this.markerDataList = (List<CfmMarkerData>)binaryFormatter.Deserialize(stream);
 			}

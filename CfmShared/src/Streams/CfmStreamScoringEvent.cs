@@ -60,7 +60,7 @@ namespace CfmShared.Streams
 
             using (var ms = new MemoryStream(buffer))
             {
-                var bf = new BinaryFormatter();
+                var bf = new BinaryFormatter { Binder = new CfmStreamSerializationBinder() };
                 EventData = (CfmScoringEventData)bf.Deserialize(ms);
             }
         }

@@ -55,7 +55,7 @@ namespace CfmShared.Streams
 			byte[] data = binaryReader.ReadBytes(length);
 			using (var stream = new MemoryStream(data))
 			{
-                var binaryFormatter = new BinaryFormatter();
+                var binaryFormatter = new BinaryFormatter { Binder = new CfmStreamSerializationBinder() };
 				this.SnapshotData = (CfmSnapshotData)binaryFormatter.Deserialize(stream);
                 this.Description = (string)binaryFormatter.Deserialize(stream);
 			}
