@@ -288,6 +288,32 @@ namespace CfmTests
         }
 
         [Fact]
+        public void BpcResultsAreMergedOnlyIntoTheirOwnChannel()
+        {
+            var unit = new CfmProcessingUnitCompoundBPC();
+            var published = new List<CfmStream>();
+            unit.DataProcessed += (sender, e) => published.AddRange(e.EventPayload);
+            var configuration = new System.Xml.XmlDocument();
+            configuration.LoadXml("<DataPathConfiguration><Processors><CfmProcessingUnitCompoundBPC>" +
+                "<Channel source='CrossCfm'/><Event source='DetectorBPC'/></CfmProcessingUnitCompoundBPC></Processors></DataPathConfiguration>");
+            unit.PrepareForSampling(0, configuration);
+            DateTime t = new DateTime(2020, 1, 1, 10, 0, 0);
+            Func<string, CfmDataFrame> result = channel =>
+            {
+                var frame = new CfmDataFrame(t);
+                frame.AddStreamBuffer(new CfmStreamDetectorBPC(new CfmTimeInterval(t, TimeSpan.FromSeconds(15)), 0,
+                    new CfmDetectorBPCData(new[] { channel }, ECfmScoringEventType.None, "", default(RENTAVIA.CFM.Analyzers.EVENT_TYPE))));
+                return frame;
+            };
+
+            unit.ProcessDataFrame(result("CrossCfm"));
+            Assert.Single(published);
+            // A result for a channel the unit doesn't merge publishes nothing.
+            unit.ProcessDataFrame(result("LeftCfm"));
+            Assert.Single(published);
+        }
+
+        [Fact]
         public void StoredStreamsRefuseTypesThatStreamDataDoesNotHold()
         {
             string file = Path.Combine(folder, "markers.dat");

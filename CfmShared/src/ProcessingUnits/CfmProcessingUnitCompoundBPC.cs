@@ -107,12 +107,10 @@ namespace CfmShared.ProcessingUnits
                                                                      newEvents[detInd].TimeInterval.Start;
                                         newEvents[detInd].UpdatePolicy = ECfmStreamUpdatePolicy.Merge;
                                     }
+                                    FireResult(frame.FrameTime, newEvents[detInd]);
                                 }
                             }
                         }
-                        // Fires even when the channel lookup failed, using whatever index was
-                        // found last; the stored stream may be null.
-                        FireResult(frame.FrameTime, newEvents[detInd]);
                     }
                 }
             }
