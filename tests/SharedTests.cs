@@ -155,6 +155,24 @@ namespace CfmTests
             Assert.True(File.Exists(Path.Combine(folder, "Service", "3.1.3", "locations.config")));
         }
 
+        [Fact]
+        public void ClientLocationsReadTheArchiveDestinationFlag()
+        {
+            string file = Path.Combine(folder, "client.config");
+            File.WriteAllText(file,
+                "<configuration><configSections><section name=\"CfmLocations\" type=\"CfmShared.SharedSettings.CfmLocationConfigurationSection, CfmShared\" /></configSections>" +
+                "<CfmLocations schemaVersion=\"1.1\"><locations><add name=\"archive\" isArchiveDestination=\"True\" />" +
+                // A file saved by the earlier build holds the flag under its old name.
+                "<add name=\"earlier\" archiveDestination=\"True\" /></locations></CfmLocations></configuration>");
+
+            var map = new System.Configuration.ExeConfigurationFileMap { ExeConfigFilename = file };
+            var section = (ICfmLocationsConfiguration)System.Configuration.ConfigurationManager
+                .OpenMappedExeConfiguration(map, System.Configuration.ConfigurationUserLevel.None).Sections["CfmLocations"];
+
+            Assert.All(section.Locations.Cast<ICfmLocationConfigurationElement>(), location => Assert.True(location.IsArchiveDestination));
+            Assert.Equal(2, section.Locations.Count);
+        }
+
         private class RightsPage : Panel, ICfmUserRightsParticipant
         {
             public int RightsDisplayOrder { get; set; }

@@ -152,7 +152,7 @@ namespace CfmShared.SharedSettings
             _clientDescription = new ConfigurationProperty("clientDescription", typeof(string), string.Empty);
             _exposeMex = new ConfigurationProperty("exposeMex", typeof(bool), false);
 
-            _isArchiveDestination = new ConfigurationProperty("archiveDestination", typeof(bool), false);
+            _isArchiveDestination = new ConfigurationProperty("isArchiveDestination", typeof(bool), false);
             // The file holds the text form of the value, which the configuration system converts
             // to ECfmLocationType when read.
             _locationType = new ConfigurationProperty("locationType", typeof(ECfmLocationType), ECfmLocationType.LocalHardDrive );
@@ -412,6 +412,20 @@ namespace CfmShared.SharedSettings
                 // attributes and defaults.
                 return properties;
             }
+        }
+
+        /// <summary>
+        /// Files saved before the flag was registered under its declared name hold it as
+        /// archiveDestination; they are still read.
+        /// </summary>
+        protected override bool OnDeserializeUnrecognizedAttribute(string name, string value)
+        {
+            if (name != "archiveDestination")
+            {
+                return base.OnDeserializeUnrecognizedAttribute(name, value);
+            }
+            base[_isArchiveDestination] = bool.Parse(value);
+            return true;
         }
     }
 }
