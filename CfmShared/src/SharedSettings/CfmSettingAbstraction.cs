@@ -424,7 +424,7 @@ namespace CfmShared.SharedSettings
             {
                 return base.OnDeserializeUnrecognizedAttribute(name, value);
             }
-            base[_isArchiveDestination] = bool.Parse(value);
+            IsArchiveDestination = bool.Parse(value);
             return true;
         }
     }
